@@ -1,0 +1,19 @@
+namespace Module.Biller.Models
+{
+    /// <summary>
+    /// Payment of a postpaid electricity bill, echoing the values from the earlier bill lookup.
+    /// </summary>
+    public class RequestPostpaidElectricityPaymentCommand
+    {
+        public string Vendor { get; set; }
+        public string UserId { get; set; }
+        public string CustomerNo { get; set; }
+        public string CustomerName { get; set; }
+        public string CustomerRefNo { get; set; }
+        public decimal AdminFee { get; set; }
+        public decimal TotalInvoice { get; set; }
+        public decimal BillAmount { get; set; }
+        public string BillPeriode { get; set; }
+        public string Key { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using Module.Biller.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Module.Biller.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BillerPrepaidElectricityPaidView : ContentPage
+    {
+        private BillerPrepaidElectricityPaidViewModel _viewModel;
+        public BillerPrepaidElectricityPaidView()
+        {
+            InitializeComponent();
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            // Keeps a typed reference to the bound view model; it is null when the binding context
+            // is another type.
+            _viewModel = BindingContext as BillerPrepaidElectricityPaidViewModel;
+
+            base.OnBindingContextChanged();
+        }
+    }
+}

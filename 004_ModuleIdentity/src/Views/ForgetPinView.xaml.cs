@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Module.Identity.Views
+{
+    public partial class ForgetPinView : ContentPage
+    {
+        /// <summary>
+        /// Loads the XAML layout only; no code-behind logic here.
+        /// </summary>
+        public ForgetPinView()
+        {
+            InitializeComponent();
+        }
+    }
+}

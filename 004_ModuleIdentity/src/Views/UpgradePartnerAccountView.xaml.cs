@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Module.Identity.Views
+{
+    public partial class UpgradePartnerAccountView : ContentPage
+    {        
+        /// <summary>
+        /// Loads the XAML layout only; no code-behind logic here.
+        /// </summary>
+        public UpgradePartnerAccountView()
+        {
+            InitializeComponent();                        
+        }
+    }
+}

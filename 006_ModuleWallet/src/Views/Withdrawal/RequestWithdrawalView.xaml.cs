@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace Module.Wallet.Views.Withdrawal
+{
+    public partial class RequestWithdrawalView
+    {
+        /// <summary>
+        /// Loads the XAML layout; this page has no other code-behind logic.
+        /// </summary>
+        public RequestWithdrawalView()
+        {
+            InitializeComponent();
+        }
+    }
+}
