@@ -64,7 +64,7 @@ namespace Module.Core.Validations
         /// Every rule runs with no short-circuit, and all receive the same args. Errors keeps the
         /// failing rules' messages in Validations order.
         /// </summary>
-        public bool Validate(object args)
+        public bool Validate(object args = null)
         {
             Errors.Clear();
 

@@ -44,6 +44,12 @@ namespace Module.Core.ViewModels
             SubmitCommand.Execute(null);
         }
 
+        public override void Destroy()
+        {
+            base.Destroy();
+            GlobalEvents.OnSMSReceived -= GlobalEvents_OnSMSReceived;
+        }
+
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
@@ -80,6 +86,7 @@ namespace Module.Core.ViewModels
         private int _maxLength;
         private string _title;
         private readonly ISmsService _smsService;
+        private int _timerId;
 
         public string Title
         {
@@ -197,10 +204,16 @@ namespace Module.Core.ViewModels
             IsExpired = false;
             _smsService.ListenToSmsRetriever();
             TimeSpan = TimeSpan.FromMinutes(5);
+            var timerId = ++_timerId;
             // Ticks once a second, and returning false stops the timer. After 300 ticks the span
             // reaches zero, and the next tick sets IsExpired.
             Device.StartTimer(TimeSpan.FromSeconds(1), () =>
             {
+                // A timer from an earlier start stops, so only one counts down.
+                if (timerId != _timerId)
+                {
+                    return false;
+                }
                 if (TimeSpan > TimeSpan.FromSeconds(0))
                 {
                     TimeSpan -= TimeSpan.FromSeconds(1);

@@ -139,12 +139,12 @@ namespace Module.Core.ViewModels
 
                     try
                     {
-                        // A FormatException shows the info alert. Any other failure, including
-                        // text that is not valid JSON for QRData, is only reported to App Center.
+                        // Text that is not valid JSON for QRData shows the info alert. Any other
+                        // failure is only reported to App Center.
                         var data = JsonConvert.DeserializeObject<QRData>(Barcode);
                         await ProcessData(data);
                     }
-                    catch (FormatException)
+                    catch (JsonException)
                     {
                         await DialogService.ShowAlertAsync("Selain QR Syriria, App ini belum supported.", "Info", "Ok");
                     }

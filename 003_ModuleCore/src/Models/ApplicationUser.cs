@@ -1,0 +1,9 @@
+namespace Module.Core.Models
+{
+    /// <summary>
+    /// An account on the identity server.
+    /// </summary>
+    public class ApplicationUser
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Module.Core.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class QRScanView : ContentPage
+    {
+        public QRScanView()
+        {
+            InitializeComponent();
+        }
+    }
+}
