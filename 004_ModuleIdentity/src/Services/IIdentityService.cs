@@ -18,13 +18,13 @@ namespace Module.Identity.Services
         /// <summary>
         /// Returns an OTP request alongside the validation, like the next method and ForgetPin.
         /// </summary>
-        Task<(ValidationViewModel Validation, OTPRequestViewModel OTP)> VerifyDevice(VerifyDeviceViewModel viewmodel);
-        Task<(ValidationViewModel Validation, OTPRequestViewModel OTP)> VerifyIsNotRegisteredDevice(VerifyDeviceViewModel viewmodel);
+        Task<(ValidationViewModel Error, OTPRequestViewModel Data)> VerifyDevice(VerifyDeviceViewModel viewmodel);
+        Task<(ValidationViewModel Error, OTPRequestViewModel Data)> VerifyIsNotRegisteredDevice(VerifyDeviceViewModel viewmodel);
         /// <summary>
         /// The token is passed separately from the model.
         /// </summary>
         Task<ValidationViewModel> ChangePin(ChangePinViewModel model, string token);
-        Task<(ValidationViewModel Validation, OTPRequestViewModel OTP)> ForgetPin(IssueResetPinViewModel model);
+        Task<(ValidationViewModel Error, OTPRequestViewModel Data)> ForgetPin(IssueResetPinViewModel model);
         Task<List<Models.User>> QueryUsers(UsersQueryViewModel vm);
 
         /// <summary>

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Module.Identity.ViewModels
 {
@@ -92,7 +93,7 @@ namespace Module.Identity.ViewModels
                 {
                     // The change-PIN menu entry is redirected to a credential check page, which
                     // receives the user's phone number as "phone". Every other entry navigates
-                    // straight to its own MenuUrl.
+                    // straight to its own location, with its data.
                     if (menu.MenuUrl == "Page/ChangePinView")
                     {
                         var page = new NavigationParameters();
@@ -100,7 +101,7 @@ namespace Module.Identity.ViewModels
                         await NavigationService.NavigateAsync("ChangePinVerifyCredView", page);
                     }
                     else
-                        await NavigationService.NavigateAsync(menu.MenuUrl);
+                        await NavigationService.NavigateAsync(menu.MenuData.Location, new NavigationParameters { { "data", menu.MenuData.Data } });
                 });
             }
         }

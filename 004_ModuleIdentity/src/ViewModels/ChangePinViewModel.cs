@@ -275,7 +275,7 @@ namespace Module.Identity.ViewModels
             {
                 // An authentication failure is handed to CheckAuthentication, and the user stays
                 // on the page.
-                var isValid = await CheckAuthentication();
+                await CheckAuthentication();
             }
             catch (System.Exception ex)
             {

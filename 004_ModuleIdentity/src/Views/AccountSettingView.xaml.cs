@@ -3,6 +3,7 @@ using Module.Core.Models.Menu;
 using Module.Core.Views.Templates;
 using Module.Identity.ViewModels;
 using Xamarin.Forms;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Module.Identity.Views
 {
