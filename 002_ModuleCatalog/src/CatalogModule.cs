@@ -1,3 +1,5 @@
+using Module.Catalog.ViewModels;
+using Module.Catalog.Views;
 using Prism.Ioc;
 using Prism.Modularity;
 
@@ -10,6 +12,15 @@ namespace Module.Catalog
         /// </summary>
         public void OnInitialized(IContainerProvider containerProvider)
         {
+        }
+
+        /// <summary>
+        /// Registers the catalog views for navigation by their class names.
+        /// </summary>
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<MaterialItemListView, MaterialItemListViewModel>();
+            containerRegistry.RegisterForNavigation<MaterialMenuView, MaterialMenuViewModel>();
         }
     }
 }
