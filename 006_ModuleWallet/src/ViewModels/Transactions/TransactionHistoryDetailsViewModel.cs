@@ -148,12 +148,12 @@ namespace Module.Wallet.ViewModels.Transactions
             }
             else
             {
-                List<string> rresult = orderId1.Split("|").Where(x => x.Contains("OrderId=")).ToList();
+                List<string> rresult = orderId1.Split('|').Where(x => x.Contains("OrderId=")).ToList();
                 // Exactly one OrderId entry is required. With none or several, nothing happens.
                 if (rresult.Count() == 1)
                 {
                     // Takes the text after the last "=", so "OrderId=123" gives "123".
-                    var orderId2 = rresult.First().Split("=").Last();
+                    var orderId2 = rresult.First().Split('=').Last();
                     if (int.TryParse(orderId2, out int result2))
                     {
                         var parameters = new NavigationParameters();
