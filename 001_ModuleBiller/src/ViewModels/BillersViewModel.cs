@@ -6,6 +6,7 @@ using Module.Core.ViewModels.Base;
 using Prism.Navigation;
 using System.Windows.Input;
 using Xamarin.Forms;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Module.Biller.ViewModels
 {
@@ -21,12 +22,13 @@ namespace Module.Biller.ViewModels
         }
 
         /// <summary>
-        /// Each menu item carries its own navigation path, so a new bill type needs no change here.
+        /// Each menu item carries its own target (MenuData.Location) and payload (MenuData.Data,
+        /// passed as "data"), so a new bill type needs no change here.
         /// The parameter must be a non-null Menu.
         /// </summary>
         public ICommand NavigateCommand => new Command<Menu>(async (menu) =>
         {
-            await NavigationService.NavigateAsync($"{menu.NavigationPath}");
+            await NavigationService.NavigateAsync($"{menu.MenuData.Location}", new NavigationParameters { { "data", menu.MenuData.Data } });
         });
     }
 }

@@ -4,11 +4,17 @@ using System.Threading.Tasks;
 using Module.Biller.Data;
 using Module.Core.Models.Menu;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Module.Biller.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BillersView : ContentPage
     {
+        /// <summary>
+        /// Only loads the compiled XAML; no other setup happens here.
+        /// </summary>
         public BillersView()
         {
             InitializeComponent();
