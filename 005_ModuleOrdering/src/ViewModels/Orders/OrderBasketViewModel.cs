@@ -144,11 +144,7 @@ namespace Module.Ordering.ViewModels.Orders
 
         public ICommand AddItemQuantityCommand => new Command<OrderItemDTO>(item => AddItemQuantity(item));
         public ICommand DeleteItemQuantityCommand => new Command<OrderItemDTO>(item => DeleteItemQuantity(item));
-        /// <summary>
-        /// Clearing skips CalculateTotalAmount and Validate, so the totals and IsValid keep their
-        /// old values until the next recalculation.
-        /// </summary>
-        public ICommand ClearCommand => new Command(() => OrderItems.Clear());
+        public ICommand ClearCommand => new Command(() => { OrderItems.Clear(); CalculateTotalAmount(); Validate(); });
 
         #region Methods
         public override void OnNavigatedTo(INavigationParameters parameters)
@@ -185,9 +181,9 @@ namespace Module.Ordering.ViewModels.Orders
                 // The QR payload must be a decimal order id. A non-numeric payload makes int.Parse
                 // throw, and the general catch only reports it to App Center.
                 var result = await _orderingService.GetOrderDetailsByOrderIdAsync(System.Int32.Parse(data.Data), SettingsService.AuthAccessToken);
-                // IsBuy still holds its earlier value at this point. InitializeOrderState may
-                // change it afterwards, but items already converted keep the old mode.
-                var items = result.OrderItems.Select(x => x.ToDTO(IsBuy, true)).ToList();
+                // Items take the mode InitializeOrderState settles on: buy for the payer, sell for
+                // the seller, else the current mode.
+                var items = result.OrderItems.Select(x => x.ToDTO(result.PayerId == UserInfos.UserId || (result.RecipientId != UserInfos.UserId && IsBuy), true)).ToList();
                 SelectedVM = new PaymentMethodModel()
                 {
                     Name = result.Name,
@@ -255,7 +251,7 @@ namespace Module.Ordering.ViewModels.Orders
             {
                 { "data", IsBuy }
             };
-            await NavigationService.NavigateAsync(nameof(Views.Catalog.Menu.MaterialMenuView), param);
+            await NavigationService.NavigateAsync(nameof(Catalog.Views.MaterialMenuView), param);
         }
         public async Task ConfirmAsync()
         {
@@ -355,7 +351,7 @@ namespace Module.Ordering.ViewModels.Orders
                             { "data", data }
                         };
 
-                        await NavigationService.NavigateAsync($"/{nameof(Views.CustomNavigationView)}/{nameof(Views.MainView)}/{nameof(Catalog.Views.QRView)}", param);
+                        await NavigationService.NavigateAsync($"/{nameof(Core.Views.CustomNavigationView)}/MainView/{nameof(Core.Views.QRView)}", param);
                     }
                     else
                     {

@@ -52,7 +52,7 @@ namespace Module.Ordering.ViewModels.Orders
         {
             // The absolute URI resets the navigation stack, so back navigation cannot return to
             // this screen.
-            await NavigationService.NavigateAsync($"/{nameof(Views.CustomNavigationView)}/{nameof(Views.MainView)}");
+            await NavigationService.NavigateAsync($"/{nameof(Core.Views.CustomNavigationView)}/MainView");
         }
 
     }

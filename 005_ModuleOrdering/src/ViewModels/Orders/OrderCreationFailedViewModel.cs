@@ -29,7 +29,7 @@ namespace Module.Ordering.ViewModels.Orders
         private async Task CloseAsync()
         {
             // An absolute path, so the failed flow is cleared from the back stack.
-            await NavigationService.NavigateAsync($"/{nameof(Views.CustomNavigationView)}/{nameof(Views.MainView)}");
+            await NavigationService.NavigateAsync($"/{nameof(Core.Views.CustomNavigationView)}/MainView");
         }
     }
 }

@@ -217,7 +217,7 @@ namespace Module.Ordering.ViewModels.Orders
         /// <returns></returns>
         private async Task NavigateToSearchLocationAsync()
         {
-            await NavigationService.NavigateAsync(nameof(Views.Orders.SearchLocationView));
+            await NavigationService.NavigateAsync(nameof(Core.Views.Maps.SearchLocationView));
         }
 
         /// <summary>

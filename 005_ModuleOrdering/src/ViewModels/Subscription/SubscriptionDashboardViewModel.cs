@@ -370,6 +370,7 @@ namespace Module.Ordering.ViewModels.Subscription
                         IsAutoPayment = false
                     };
                     ShowSubscribe = true;
+                    ShowUnSubscribe = false;
                     StatusLangganan = "Tidak Aktif";
                 }
                 else

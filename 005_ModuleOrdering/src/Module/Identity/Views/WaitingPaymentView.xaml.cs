@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Module.Identity.Views
+{
+    public partial class WaitingPaymentView : ContentPage
+    {
+        public WaitingPaymentView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Module.Ordering.Views.Subscription
+{
+    public partial class SubscriptionPaymentMethodView : ContentPage
+    {
+        public SubscriptionPaymentMethodView()
+        {
+            InitializeComponent();
+        }
+    }
+}
