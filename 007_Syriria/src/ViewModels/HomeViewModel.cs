@@ -30,6 +30,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.StateSquid;
 using static Module.Core.Constants.ScanQrConstant;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Syriria.ViewModels
 {
@@ -358,7 +359,7 @@ namespace Syriria.ViewModels
         }
 
         /// <summary>
-        /// On an exception IsRefreshing is never reset, so the refresh indicator can stay on.
+        /// IsRefreshing is reset after a failure too, so the user can pull to refresh again.
         /// </summary>
         public async Task Refresh()
         {
@@ -367,8 +368,6 @@ namespace Syriria.ViewModels
                 IsRefreshing = true;
 
                 await DataInitializeAsync();
-
-                IsRefreshing = false;
             }
             catch (ServiceAuthenticationException)
             {
@@ -377,6 +376,10 @@ namespace Syriria.ViewModels
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+            }
+            finally
+            {
+                IsRefreshing = false;
             }
         }
 

@@ -7,6 +7,7 @@ using Module.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(CustomButton), typeof(Syriria.Droid.Renderers.CustomButtonRenderer))]
 namespace Syriria.Droid.Renderers
 {	
 	public class CustomButtonRenderer : ButtonRenderer

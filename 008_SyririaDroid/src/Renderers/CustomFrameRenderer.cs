@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xamarin.Forms.Platform.Android.AppCompat;
 
+[assembly: ExportRenderer(typeof(Module.Core.Controls.CustomFrame), typeof(CustomFrameRenderer))]
 namespace Syriria.Droid.Renderers
 {
 	public class CustomFrameRenderer : Xamarin.Forms.Platform.Android.AppCompat.FrameRenderer

@@ -15,6 +15,7 @@ using Point = System.Drawing.Point;
 using Xamarin.Forms.Platform.Android;
 using AndroidApplication = Android.App.Application;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Module.Core.Controls.CustomMap), typeof(Syriria.Droid.Renderers.CustomMapRenderer))]
 namespace Syriria.Droid.Renderers
 {
     /// <summary>

@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android.AppCompat;
 using static Android.Support.V7.Widget.Toolbar;
 
-[assembly: ExportRenderer(typeof(Syriria.Views.MenuRootView), typeof(CustomNavigationPageRenderer))]
+[assembly: ExportRenderer(typeof(Module.Core.Views.CustomNavigationView), typeof(CustomNavigationPageRenderer))]
 namespace Syriria.Droid.Renderers
 {
     /// <summary>

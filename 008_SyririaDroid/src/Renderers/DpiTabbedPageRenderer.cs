@@ -28,6 +28,50 @@ namespace Syriria.Droid.Renderers
         {
         }
 
+        protected override void OnElementChanged(ElementChangedEventArgs<TabbedPage> e)
+        {
+            base.OnElementChanged(e);
+
+            if (e.OldElement != null && bottomNavigationView != null)
+            {
+                bottomNavigationView.NavigationItemSelected -= BottomNavigationView_NavigationItemSelected;
+            }
+
+            if (e.NewElement != null)
+            {
+                tabbedPage = e.NewElement;
+                for (var i = 0; i < ChildCount; i++)
+                {
+                    if (GetChildAt(i) is BottomNavigationView view)
+                    {
+                        bottomNavigationView = view;
+                    }
+                }
+                if (bottomNavigationView != null)
+                {
+                    bottomNavigationView.NavigationItemSelected += BottomNavigationView_NavigationItemSelected;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Colours the title of a tab item; an item without a title view is left as it is.
+        /// </summary>
+        void SetTabItemTextColor(BottomNavigationItemView bottomNavigationItemView, Android.Graphics.Color textColor)
+        {
+            if (bottomNavigationItemView == null)
+            {
+                return;
+            }
+            for (var i = 0; i < bottomNavigationItemView.ChildCount; i++)
+            {
+                if (bottomNavigationItemView.GetChildAt(i) is TextView title)
+                {
+                    title.SetTextColor(textColor);
+                }
+            }
+        }
+
         void ChangeToButton(ref BottomNavigationItemView item)
         {
             // The item's own icon and label views are dropped and replaced by a single centred

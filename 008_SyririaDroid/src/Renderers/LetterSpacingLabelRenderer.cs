@@ -7,6 +7,7 @@ using Module.Core.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(LetterSpacingLabel), typeof(LetterSpacingLabelRenderer))]
 namespace Syriria.Droid.Renderers
 {
     public class LetterSpacingLabelRenderer : LabelRenderer

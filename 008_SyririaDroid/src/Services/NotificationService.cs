@@ -10,6 +10,7 @@ using Module.Core.Services.Settings; using Microsoft.AppCenter.Crashes;
 
 #endregion
 
+[assembly: Xamarin.Forms.Dependency(typeof(NotificationService))]
 namespace Syriria.Droid.Services
 {
 	public class NotificationService : INotificationService

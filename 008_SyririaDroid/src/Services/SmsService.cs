@@ -9,6 +9,7 @@ using Module.Core.Services.Sms;
 
 #endregion
 
+[assembly: Xamarin.Forms.Dependency(typeof(Syriria.Droid.Services.SmsService))]
 namespace Syriria.Droid.Services
 {
 	/// <summary>
