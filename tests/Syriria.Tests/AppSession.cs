@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Syriria.Droid.Activities;
+using Syriria.Launcher;
+using Syriria.Server;
+
+namespace Syriria.Tests
+{
+    /// <summary>
+    /// The backend stand-in on a free loopback port, fresh preferences, and the app started from
+    /// MainActivity against them, driven through the launcher's screen.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        private readonly string _dataDir;
+
+        public RunningServer Server { get; }
+        public Screen Screen { get; private set; }
+
+        public AppSession()
+        {
+            Server = ServerHost.StartAsync().GetAwaiter().GetResult();
+            _dataDir = Path.Combine(Path.GetTempPath(), "syriria-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_dataDir);
+            Environment.SetEnvironmentVariable("SYRIRIA_DATA_DIR", _dataDir);
+            Environment.SetEnvironmentVariable("SYRIRIA_BASE_ENDPOINT", Server.BaseUrl);
+            Screen = Screen.Launch<MainActivity>();
+        }
+
+        /// <summary>Signs in from AuthView as a user would: phone, then PIN, then the web sign-in.</summary>
+        public AppSession SignIn(string phone, string pin)
+        {
+            Screen.TapText("Sign In");
+            Screen.TypeInto("Phone number", phone);
+            Screen.TapText("Next");
+            EnterPin(pin);
+            return this;
+        }
+
+        /// <summary>Taps the PIN pad's digits, then submits.</summary>
+        public void EnterPin(string pin)
+        {
+            foreach (var digit in pin)
+            {
+                Screen.TapText(digit.ToString());
+            }
+            Screen.TapText("Submit");
+        }
+
+        /// <summary>The newest one-time code the server's SMS gateway sent to the phone.</summary>
+        public string LastCode(string phone)
+        {
+            var digits = Regex.Replace(phone, "\\D", "");
+            var message = Server.Store.SmsOutbox.Last(m => Regex.Replace(m.Phone, "\\D", "").EndsWith(digits.TrimStart('0'))).Message;
+            return Regex.Match(message, "\\d{4,6}").Value;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("SYRIRIA_DATA_DIR", null);
+            Environment.SetEnvironmentVariable("SYRIRIA_BASE_ENDPOINT", null);
+            Server.StopAsync().GetAwaiter().GetResult();
+            try
+            {
+                Directory.Delete(_dataDir, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
