@@ -68,6 +68,7 @@ namespace Syriria.Launcher
         private static readonly List<Exception> UnhandledErrors = new List<Exception>();
         private static bool _watching;
 
+        private readonly int _firstError;
         private List<ScreenElement> _elements;
         private int _timerBaseline = -1;
 
@@ -76,6 +77,7 @@ namespace Syriria.Launcher
             _ = HttpActivity.Instance;
             lock (UnhandledErrors)
             {
+                _firstError = UnhandledErrors.Count;
                 if (!_watching)
                 {
                     _watching = true;
@@ -99,14 +101,14 @@ namespace Syriria.Launcher
         /// <summary>How long a timer of the app's own (a delay) that outlives the quiet period is waited for.</summary>
         public TimeSpan TimerGrace { get; set; } = TimeSpan.FromSeconds(2);
 
-        /// <summary>Errors thrown on the main thread so far (a phone would have closed the app).</summary>
+        /// <summary>Errors thrown on the main thread since this screen was made (a phone would have closed the app).</summary>
         public IReadOnlyList<Exception> Errors
         {
             get
             {
                 lock (UnhandledErrors)
                 {
-                    return UnhandledErrors.ToArray();
+                    return UnhandledErrors.Skip(_firstError).ToArray();
                 }
             }
         }
@@ -134,6 +136,7 @@ namespace Syriria.Launcher
         {
             var screen = new Screen();
             Dialogs.Interactive = interactive;
+            Dialogs.ClearQueue();
             ActivityThread.Launch(activityType);
             screen.WaitIdle();
             FirebaseMessagingService.DeliverNewToken().Wait();
@@ -368,7 +371,19 @@ namespace Syriria.Launcher
                         {
                             throw new InvalidOperationException($"{element} is disabled.");
                         }
-                        listView.NotifyRowTapped(element.Index, (Cell)element.Target);
+                        // A row whose content takes taps itself (a tap gesture) gets the tap there, as on a phone.
+                        var tile = element.Target is ViewCell rowCell ? FirstTile(rowCell.View) : null;
+                        if (tile != null)
+                        {
+                            foreach (var tap in tile.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                            {
+                                tap.SendTapped(tile);
+                            }
+                        }
+                        else
+                        {
+                            listView.NotifyRowTapped(element.Index, (Cell)element.Target);
+                        }
                     }
                     else if (element.Owner is SelectableItemsView itemsView)
                     {
@@ -407,6 +422,15 @@ namespace Syriria.Launcher
                 default:
                     throw new InvalidOperationException($"{element} is typed into: \"{element.Number} text\".");
             }
+        }
+
+        private static View FirstTile(Element element)
+        {
+            if (element is View view && view.IsVisible && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                return view;
+            }
+            return ((IElementController)element)?.LogicalChildren.Select(FirstTile).FirstOrDefault(t => t != null);
         }
 
         private static void TypeInto(ScreenElement element, string text)

@@ -20,16 +20,11 @@ namespace Android.App
         public bool MainLauncher { get; set; }
 
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-
-        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
-
-        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ServiceAttribute : Attribute
     {
-        public bool Exported { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -232,9 +227,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 0x40000000,
-        UpdateCurrent = 0x8000000,
-        Immutable = 0x4000000
+        OneShot = 0x40000000
     }
 
     public class PendingIntent : Java.Lang.Object
@@ -259,9 +252,7 @@ namespace Android.App
     public enum NotificationDefaults
     {
         Sound = 1,
-        Vibrate = 2,
-        Lights = 4,
-        All = -1
+        Vibrate = 2
     }
 
     public class Notification : Java.Lang.Object
@@ -325,19 +316,5 @@ namespace Android.Content.PM
         UiMode = 512,
         ScreenLayout = 256,
         SmallestScreenSize = 2048
-    }
-
-    public enum LaunchMode
-    {
-        Multiple = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3
-    }
-
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Portrait = 1
     }
 }

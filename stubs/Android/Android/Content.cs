@@ -15,8 +15,6 @@ namespace Android.Content
         private static readonly AssetManager SharedAssets = new AssetManager();
         private static readonly Resources SharedResources = new Resources();
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-
         public AssetManager Assets => SharedAssets;
 
         public Resources Resources => SharedResources;
@@ -34,9 +32,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        ClearTop = 0x4000000,
-        NewTask = 0x10000000,
-        SingleTop = 0x20000000
+        ClearTop = 0x4000000
     }
 
     public class Intent : Java.Lang.Object
@@ -63,8 +59,6 @@ namespace Android.Content
             _extras[name] = value;
             return this;
         }
-
-        public string GetStringExtra(string name) => _extras.TryGetValue(name, out var value) ? value : null;
     }
 
     public class ActivityNotFoundException : Java.Lang.Exception
@@ -80,7 +74,6 @@ namespace Android.Content.PM
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 1,
         Signatures = 64
     }
 

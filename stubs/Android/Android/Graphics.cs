@@ -43,17 +43,13 @@ namespace Android.Graphics
     {
         public enum Mode
         {
-            SrcAtop = 9,
-            SrcIn = 5,
-            Multiply = 13
+            SrcAtop = 9
         }
     }
 
     public enum TypefaceStyle
     {
-        Normal = 0,
-        Bold = 1,
-        Italic = 2
+        Normal = 0
     }
 
     public class Typeface : Java.Lang.Object
@@ -103,7 +99,7 @@ namespace Android.Graphics.Drawables
 
     public class ColorDrawable : Drawable
     {
-        public ColorDrawable(Color color)
+        internal ColorDrawable(Color color)
         {
             Color = color;
         }
@@ -141,8 +137,6 @@ namespace Android.Util
 {
     public enum ComplexUnitType
     {
-        Px = 0,
-        Dip = 1,
-        Sp = 2
+        Dip = 1
     }
 }

@@ -1,4 +1,4 @@
-// Stands in for Android.OS from Mono.Android: Bundle, Build, and the main thread's Looper and Handler. The main
+// Stands in for Android.OS from Mono.Android: Bundle, Build, and the main thread's Looper. The main
 // looper is one thread that runs posted work in order, with a SynchronizationContext, as Android's UI thread does.
 using System;
 using System.Collections.Generic;
@@ -9,19 +9,10 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
-        private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public void PutString(string key, string value) => _values[key] = value;
-
-        public string GetString(string key) => _values.TryGetValue(key, out var value) ? value as string : null;
-
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
     }
 
     public enum BuildVersionCodes
     {
-        O = 26,
-        P = 28,
         Q = 29
     }
 
@@ -89,8 +80,6 @@ namespace Android.OS
 
         /// <summary>Runs whenever the queue has been emptied, as MessageQueue.IdleHandler does.</summary>
         internal event Action Idle;
-
-        public static Looper MyLooper() => _mainLooper != null && _mainLooper.IsCurrentThread ? _mainLooper : null;
 
         public void Post(Action action)
         {
@@ -260,28 +249,6 @@ namespace Android.OS
             public override void Send(SendOrPostCallback d, object state) => _looper.Invoke(() => d(state));
 
             public override SynchronizationContext CreateCopy() => this;
-        }
-    }
-
-    public class Handler : Java.Lang.Object
-    {
-        private readonly Looper _looper;
-
-        public Handler(Looper looper)
-        {
-            _looper = looper;
-        }
-
-        public bool Post(Action action)
-        {
-            _looper.Post(action);
-            return true;
-        }
-
-        public bool PostDelayed(Action action, long delayMillis)
-        {
-            _looper.PostDelayed(action, delayMillis);
-            return true;
         }
     }
 }

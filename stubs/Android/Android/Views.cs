@@ -12,34 +12,20 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        NoGravity = 0,
         Left = 3,
         Right = 5,
         Top = 48,
         Bottom = 80,
         CenterVertical = 16,
         CenterHorizontal = 1,
-        Center = 17,
-        Start = 8388611,
-        End = 8388613
+        Center = 17
     }
 
     public enum TextAlignment
     {
-        Inherit = 0,
-        Gravity = 1,
-        TextStart = 2,
-        TextEnd = 3,
         Center = 4,
         ViewStart = 5,
         ViewEnd = 6
-    }
-
-    public enum ViewStates
-    {
-        Visible = 0,
-        Invisible = 4,
-        Gone = 8
     }
 
     public interface IMenuItem
@@ -63,8 +49,6 @@ namespace Android.Views
         public ViewGroup Parent { get; internal set; }
 
         public Drawable Background { get; private set; }
-
-        public ViewStates Visibility { get; set; }
 
         public Android.Content.Res.Resources Resources => Context?.Resources;
 
@@ -182,8 +166,7 @@ namespace Android.Widget
 
     public enum Orientation
     {
-        Horizontal = 0,
-        Vertical = 1
+        Horizontal = 0
     }
 
     public class TextView : View
@@ -273,11 +256,7 @@ namespace Android.Widget
 
         public enum ScaleType
         {
-            Center,
-            CenterCrop,
-            CenterInside,
-            FitCenter,
-            FitXY
+            FitCenter
         }
 
         public int ImageResource { get; private set; }

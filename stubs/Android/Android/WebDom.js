@@ -87,6 +87,11 @@ function Node(tag, attrs, parent) {
     this.children = [];
     this.style = {};
     this._listeners = {};
+    var style = this.style;
+    String((attrs && attrs.style) || '').split(';').forEach(function (rule) {
+        var i = rule.indexOf(':');
+        if (i > 0) { style[rule.substring(0, i).trim().replace(/-([a-z])/g, function (m, c) { return c.toUpperCase(); })] = rule.substring(i + 1).trim(); }
+    });
     this._text = null;
     var a = this.attributes;
     this.id = a.id || '';

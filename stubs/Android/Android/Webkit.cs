@@ -22,8 +22,6 @@ namespace Android.Webkit
 
     public enum ClientError
     {
-        Unknown = -1,
-        HostLookup = -2,
         Connect = -6,
         Timeout = -8,
         UnsupportedScheme = -10
@@ -46,23 +44,12 @@ namespace Android.Webkit
         }
     }
 
-    public class WebSettings : Java.Lang.Object
-    {
-        public bool JavaScriptEnabled { get; set; } = true;
-
-        public bool DomStorageEnabled { get; set; }
-    }
-
     /// <summary>The cookie store every web view of the app shares.</summary>
     public class CookieManager : Java.Lang.Object
     {
         public static CookieManager Instance { get; } = new CookieManager();
 
         public CookieContainer Container { get; } = new CookieContainer();
-
-        public string GetCookie(string url) => Container.GetCookieHeader(new Uri(url));
-
-        public void SetCookie(string url, string value) => Container.SetCookies(new Uri(url), value);
     }
 
     /// <summary>A link, button or field of the page shown.</summary>
@@ -113,8 +100,6 @@ namespace Android.Webkit
         public WebView(Context context) : base(context)
         {
         }
-
-        public WebSettings Settings { get; } = new WebSettings();
 
         public string Url { get; private set; }
 

@@ -4,14 +4,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Android.Content;
 using Android.OS;
 
 namespace Firebase
 {
     public class FirebaseApp : Java.Lang.Object
     {
-        public static FirebaseApp InitializeApp(Context context) => new FirebaseApp();
     }
 }
 
@@ -19,9 +17,6 @@ namespace Firebase.Iid
 {
     public class FirebaseInstanceId : Java.Lang.Object
     {
-        public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
-
-        public string Token => Firebase.Messaging.FirebaseMessagingService.DeviceToken;
     }
 }
 

@@ -28,11 +28,8 @@ namespace Xamarin.Forms
         [Obsolete("Context is obsolete as of version 2.5. Please use a local context instead.")]
         public static Context Context { get; private set; }
 
-        internal static Context ActivityContext { get; private set; }
-
         public static void Init(Context activity, Bundle bundle)
         {
-            ActivityContext = activity;
 #pragma warning disable 618
             Context = activity;
 #pragma warning restore 618

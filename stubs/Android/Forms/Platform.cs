@@ -1,8 +1,8 @@
 // Stands in for Xamarin.Forms.Platform.Android's Platform: the app's pages as shown on the screen. Whenever the
-// main looper runs out of work it brings the native side up to date, as layout passes do on a phone: every
-// element in the app's tree is platform-enabled and gets its exported renderer, the item views of
-// CollectionView/CarouselView are made from their templates, and the pages that came into or left view get
-// Appearing/Disappearing.
+// main looper runs out of work, and at once for a new main page (attached to the window as it is set), it brings
+// the native side up to date as layout passes do on a phone: every element in the app's tree is platform-enabled
+// and gets its exported renderer, the item views of CollectionView/CarouselView are made from their templates,
+// and the pages that came into or left view get Appearing/Disappearing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +46,7 @@ namespace Xamarin.Forms.Platform.Android
         private List<Page> _appeared = new List<Page>();
         private bool _dirty = true;
         private bool _paused;
+        private bool _syncing;
 
         private Platform(Context context, Application application)
         {
@@ -135,6 +136,7 @@ namespace Xamarin.Forms.Platform.Android
             if (e.PropertyName == nameof(Application.MainPage))
             {
                 _dirty = true;
+                Sync();
             }
         }
 
@@ -152,6 +154,23 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         private void Sync()
+        {
+            if (_syncing)
+            {
+                return;
+            }
+            _syncing = true;
+            try
+            {
+                SyncCore();
+            }
+            finally
+            {
+                _syncing = false;
+            }
+        }
+
+        private void SyncCore()
         {
             for (int pass = 0; _dirty && pass < 5; pass++)
             {

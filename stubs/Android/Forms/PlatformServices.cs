@@ -1,6 +1,6 @@
 // Stands in for Xamarin.Forms.Platform.Android's platform services, device info and system resources provider:
 // the main thread is the Android main looper, timers are posted back to it, streams come over HTTP and the
-// application's isolated store is a folder in the user's local data.
+// application's isolated store is the app's files folder.
 using System;
 using System.IO;
 using System.Linq;
@@ -151,12 +151,15 @@ namespace Xamarin.Forms.Platform.Android
 
     internal class IsolatedStorage : IIsolatedStorageFile
     {
+        /// <summary>The app's files folder: under SYRIRIA_DATA_DIR when set, else the user's local data.</summary>
         private static string Root
         {
             get
             {
-                var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                    global::Android.App.Application.Context.PackageName ?? "app", "files");
+                var data = Environment.GetEnvironmentVariable("SYRIRIA_DATA_DIR");
+                var folder = string.IsNullOrEmpty(data)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), global::Android.App.Application.Context.PackageName ?? "app", "files")
+                    : Path.Combine(data, "files");
                 Directory.CreateDirectory(folder);
                 return folder;
             }

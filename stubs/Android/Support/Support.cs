@@ -11,9 +11,7 @@ namespace Android.Support.V4.App
     public class NotificationCompat : Java.Lang.Object
     {
         public const int PriorityHigh = 1;
-        public const int PriorityDefault = 0;
         public const int VisibilityPublic = 1;
-        public const int VisibilityPrivate = 0;
 
         public class Builder : Java.Lang.Object
         {
