@@ -79,7 +79,7 @@ public static class IdentityEndpoints
 
         // The login page of the phone app. The app calls authenticateMobile({Phone, Pin, ReturnUrl}) once
         // the page has loaded: an empty result means signed in (the app then opens the return address),
-        // anything else is a ValidationViewModel as JSON text.
+        // anything else is a ValidationViewModel object, which reaches the app as JSON text.
         app.MapGet(Base + "/account/login", (HttpContext ctx) =>
         {
             string loginUrl = $"{Origin(ctx)}{Base}/account/loginmobile";
@@ -90,7 +90,7 @@ public static class IdentityEndpoints
                 " xhr.setRequestHeader('Content-Type', 'application/json');" +
                 " xhr.send(JSON.stringify(model));" +
                 " if (xhr.status == 200) { return ''; }" +
-                " return xhr.responseText || JSON.stringify({ Key: '', Message: 'Login gagal (' + xhr.status + ').' });" +
+                " return xhr.responseText ? JSON.parse(xhr.responseText) : { Key: '', Message: 'Login gagal (' + xhr.status + ').' };" +
                 "}";
             return Page("Masuk", "<h1>Masuk ke Syriria</h1><p>Memverifikasi nomor telepon dan PIN...</p>", script);
         });
