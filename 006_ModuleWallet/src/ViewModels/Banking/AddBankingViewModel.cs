@@ -298,7 +298,7 @@ namespace Module.Wallet.ViewModels.Banking
         private void AddValidations()
         {
             // Rules run in the order added, so the empty check comes before the length rule.
-            _accNum.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Amount is required." });
+            _accNum.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Account number is required." });
             _accNum.Validations.Add(new LengthFromToDigitRule() { ValidationMessage = "Invalid Account Number Length" });
             _ownerName.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Owner name is required." });
         }

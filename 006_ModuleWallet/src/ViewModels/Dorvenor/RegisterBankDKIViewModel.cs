@@ -306,7 +306,7 @@ namespace Module.Wallet.ViewModels.Dorvenor
         }
         private void AddValidations()
         {
-            this._placeOfBirth.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Username harus di isi." });
+            this._placeOfBirth.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Tempat lahir harus di isi." });
             this._email.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Email harus di isi." });
             this._pin.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "PIN baru harus di isi." });
             this._confirmPin.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "PIN Konfirmasi harus di isi." });

@@ -243,9 +243,7 @@ namespace Module.Wallet.ViewModels.Topup
         }
         private void AddValidations()
         {
-            // This rule guards the account number field, even though its message refers to an
-            // amount.
-            this._accNum.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Amount is required." });
+            this._accNum.Validations.Add(new IsNotNullOrEmptyRule<string> { ValidationMessage = "Account number is required." });
         }
     }
 }
