@@ -1,5 +1,5 @@
 // Stands in for the phone's screen and touch: reads the page shown (its title, labels, entries, buttons, list
-// rows, tappable tiles, tabs, menu items and web page), numbers what can be used, and performs taps, typing, Back
+// rows, tappable tiles, tabs, menu items, pull-to-refresh and web page), numbers what can be used, and performs taps, typing, Back
 // and the lifecycle on the main thread, then waits until the app has settled. Works over any Xamarin.Forms
 // application started through an activity; the launcher and the tests drive the app with it.
 using System;
@@ -39,7 +39,7 @@ namespace Syriria.Launcher
 
         public int Number { get; }
 
-        /// <summary>button, tile, row, tab, menu, entry, editor, search, picker, date, time, switch, checkbox, radio,
+        /// <summary>button, tile, row, tab, menu, refresh, entry, editor, search, picker, date, time, switch, checkbox, radio,
         /// slider, stepper, map, web link, web button, web input, web checkbox, web radio.</summary>
         public string Kind { get; }
 
@@ -154,15 +154,12 @@ namespace Syriria.Launcher
             var looper = Looper.MainLooper;
             var http = HttpActivity.Instance;
             var clock = System.Diagnostics.Stopwatch.StartNew();
+            // Counted from the first quiet moment on, so that a ticking timer (a countdown) does not hold the wait.
             TimeSpan? quietSince = null;
             while (clock.Elapsed < timeout)
             {
                 bool busy = looper.PendingCount > 0 || http.InFlight > 0 || looper.SinceLastActivity < QuietPeriod || http.SinceLastChange < QuietPeriod;
-                if (busy)
-                {
-                    quietSince = null;
-                }
-                else
+                if (!busy)
                 {
                     quietSince = quietSince ?? clock.Elapsed;
                     int timers = (int)System.Threading.Timer.ActiveCount - looper.DelayedCount;
@@ -401,6 +398,9 @@ namespace Syriria.Launcher
                             itemsView.SelectedItem = element.Target;
                         }
                     }
+                    break;
+                case "refresh":
+                    ((RefreshView)element.Target).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
                     break;
                 case "switch":
                     var toggle = (Switch)element.Target;
@@ -678,6 +678,9 @@ namespace Syriria.Launcher
                     case Stepper stepper:
                         Add("stepper", stepper.Value.ToString(CultureInfo.InvariantCulture), stepper);
                         return;
+                    case RefreshView refreshView:
+                        Add("refresh", refreshView.IsRefreshing ? "refreshing" : "pull to refresh", refreshView);
+                        break;
                     case ActivityIndicator indicator:
                         if (indicator.IsRunning)
                         {

@@ -369,7 +369,7 @@ public static class OrderingEndpoints
             {
                 var s = ActiveSubscription(a.Id);
                 if (s == null) return Api.Bad("Anda belum berlangganan pickup.", "subscription");
-                s.IsActive = false;
+                // Stops the automatic renewal; the period already paid stays active until ValidTillDate.
                 s.IsAutoPayment = false;
             }
             return Api.Done();
@@ -454,14 +454,18 @@ public static class OrderingEndpoints
         const string Cat = "/catalog/api/v1/catalog";
         decimal Price(string priceType, decimal tp, decimal mp, decimal mcp) => priceType switch { "tpprice" => tp, "mpprice" => mp, "mcpprice" => mcp, _ => -1 };
         decimal AreaFactor(string area) => area == Store.Jakarta ? 1m : area is "Jawa Barat" or "Banten" ? 0.95m : 0.9m;
+        // The catalog templates load images from absolute addresses (new Uri(ImageUri)).
+        string Img(HttpContext ctx, string name) => $"{ctx.Request.Scheme}://{ctx.Request.Host}/catalog/images/{Uri.EscapeDataString(name)}.png";
+        app.MapGet("/catalog/images/{name}", (string name) => Results.Bytes(Convert.FromBase64String(
+            "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="), "image/png"));
 
         app.MapGet(Cat + "/groups", (HttpContext ctx) =>
         {
             if (ctx.Caller() == null) return Results.Unauthorized();
             return Results.Json(store.CatalogGroups.GroupBy(g => g.Group).Select(g => new
             {
-                GroupName = g.Key, ImageUri = $"cat_{g.Key.ToLowerInvariant()}.png",
-                CatalogSubTypes = g.Select(s => new { SubTypeGroup = s.SubType, ImageUri = $"sub_{s.SubType.ToLowerInvariant().Replace(' ', '_')}.png", CatalogItems = new List<object>() }).ToList(),
+                GroupName = g.Key, ImageUri = Img(ctx, $"cat_{g.Key.ToLowerInvariant()}"),
+                CatalogSubTypes = g.Select(s => new { SubTypeGroup = s.SubType, ImageUri = Img(ctx, $"sub_{s.SubType.ToLowerInvariant().Replace(' ', '_')}"), CatalogItems = new List<object>() }).ToList(),
             }).ToList());
         });
 
@@ -472,12 +476,12 @@ public static class OrderingEndpoints
             decimal f = AreaFactor(areaName);
             return Results.Json(store.CatalogItems.Where(i => i.SubType == subType).Select(i => new
             {
-                CatalogItemId = i.Id, i.Description, Editor = "system", LastUpdated = "2024-05-01", CatalogName = i.Name, ImageUri = $"{i.Id}.png",
+                CatalogItemId = i.Id, i.Description, Editor = "system", LastUpdated = "2024-05-01", CatalogName = i.Name, ImageUri = Img(ctx, i.Id),
                 CatalogOptions = i.Options.Select(o => new
                 {
                     CatalogOptionId = o.Id, CatalogOptionName = o.Name, Description = $"{i.Name} {o.Name}", AreaName = areaName, PriceType = priceType,
                     Editor = "system", LastUpdated = "2024-05-01", PricePerUnit = Math.Round(Price(priceType, o.TpPrice, o.MpPrice, o.McpPrice) * f),
-                    PercentTippingFee = 0m, AmountTippingFee = o.TippingFee, o.Quantifier, ImageUri = $"{i.Id}.png", o.WeightInGram, i.Type, i.SubType,
+                    PercentTippingFee = 0m, AmountTippingFee = o.TippingFee, o.Quantifier, ImageUri = Img(ctx, i.Id), o.WeightInGram, i.Type, i.SubType,
                     TotalAmount = Math.Round(Price(priceType, o.TpPrice, o.MpPrice, o.McpPrice) * f) + o.TippingFee, o.Csr, LabelName = "",
                 }).ToList(),
             }).ToList());
@@ -495,7 +499,7 @@ public static class OrderingEndpoints
                 {
                     l.Type, l.SubType, CatalogLabelId = l.Id, l.Description, Editor = "system", LastUpdated = "2024-05-01", l.Name, AreaName = areaName, PriceType = priceType,
                     PricePerUnit = Math.Round(Price(priceType, l.TpPrice, l.MpPrice, l.McpPrice) * f), PercentTippingFee = 0m, AmountTippingFee = l.TippingFee,
-                    TotalPrice = Math.Round(Price(priceType, l.TpPrice, l.MpPrice, l.McpPrice) * f) + l.TippingFee, l.Quantifier, l.Csr, l.WeightInGram, ImageUri = $"{l.Id}.png",
+                    TotalPrice = Math.Round(Price(priceType, l.TpPrice, l.MpPrice, l.McpPrice) * f) + l.TippingFee, l.Quantifier, l.Csr, l.WeightInGram, ImageUri = Img(ctx, l.Id),
                 }).ToList(),
             });
         });

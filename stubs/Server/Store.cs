@@ -392,7 +392,7 @@ public class Store
             Unpaid = { (P(2), 78000, 5000, "1120-1138"), (P(1), 81000, 0, "1138-1157") } });
         Bills.Add(new PostpaidBill { Kind = "mobile", Company = "telkomsel", CustomerNo = "081299990001", CustomerName = "ANDI PRATAMA", Category = "HALO", AdminFee = 2500,
             Unpaid = { (P(1), 150000, 0, null) } });
-        Bills.Add(new PostpaidBill { Kind = "bpjs", CustomerNo = "0001234567890", CustomerName = "KELUARGA SUTRISNO (3 JIWA)", Category = "Kelas 3", AdminFee = 2500, MonthlyPremium = 3 * 35000 });
+        Bills.Add(new PostpaidBill { Kind = "bpjs", CustomerNo = "8888801234567890", CustomerName = "KELUARGA SUTRISNO (3 JIWA)", Category = "Kelas 3", AdminFee = 2500, MonthlyPremium = 3 * 35000 });
 
         var sub = new Subscription { Id = NextSubscriptionId(), UserId = "u-0001", Username = "Tari Pengguna", Phone = "+6281100000001",
             Address = "Jl. Medan Merdeka Barat, Gambir", AreaLevel1 = Jakarta, AreaLevel2 = "Kota Jakarta Pusat", AreaLevel3 = "Gambir", AreaLevel4 = "Gambir",

@@ -60,6 +60,8 @@ namespace Xamarin.Forms.Platform.Android
         private static readonly List<Dialog> Open = new List<Dialog>();
         private static readonly List<Dialog> History = new List<Dialog>();
         private static bool _subscribed;
+        // MessagingCenter holds its subscribers weakly: the subscriber lives as long as the dialogs do.
+        private static readonly object Subscriber = new object();
 
         /// <summary>When set, a dialog with no queued answer stays open until Answer is called.</summary>
         public static bool Interactive { get; set; }
@@ -150,7 +152,7 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             _subscribed = true;
-            var subscriber = new object();
+            var subscriber = Subscriber;
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) =>
             {
                 var buttons = new List<string>();
