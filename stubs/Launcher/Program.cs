@@ -13,6 +13,7 @@ namespace Syriria.Launcher
     {
         private const string Help =
             "N: tap element N (or press button N of a dialog)   N text: type text into element N\n" +
+            "scan text: hold a code reading text up to the camera scanner shown\n" +
             "back: Back   sleep / resume: leave and return to the app   (empty line): show the screen again   quit";
 
         public static int Main(string[] args)
@@ -45,6 +46,10 @@ namespace Syriria.Launcher
                     if (line.Length == 0)
                     {
                         screen.WaitIdle();
+                    }
+                    else if (head == "scan" && space > 0)
+                    {
+                        screen.Scan(line.Substring(space + 1));
                     }
                     else if (line == "back")
                     {

@@ -1,6 +1,6 @@
 // Stands in for the phone's screen and touch: reads the page shown (its title, labels, entries, buttons, list
-// rows, tappable tiles, tabs, menu items, pull-to-refresh and web page), numbers what can be used, and performs taps, typing, Back
-// and the lifecycle on the main thread, then waits until the app has settled. Works over any Xamarin.Forms
+// rows, tappable tiles, tabs, menu items, pull-to-refresh, camera scanner and web page), numbers what can be used, and performs taps,
+// typing, scans, Back and the lifecycle on the main thread, then waits until the app has settled. Works over any Xamarin.Forms
 // application started through an activity; the launcher and the tests drive the app with it.
 using System;
 using System.Collections.Generic;
@@ -17,6 +17,7 @@ using Xamarin.Forms.Platform.Android;
 using AWebView = Android.Webkit.WebView;
 using Map = Xamarin.Forms.Maps.Map;
 using MapRenderer = Xamarin.Forms.Maps.Android.MapRenderer;
+using ZXingScannerView = ZXing.Net.Mobile.Forms.ZXingScannerView;
 
 namespace Syriria.Launcher
 {
@@ -272,6 +273,30 @@ namespace Syriria.Launcher
         }
 
         public bool Shows(string text) => Render().IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0;
+
+        /// <summary>Holds a code up to the camera: the scanner shown on the page reads <paramref name="text"/>.</summary>
+        public void Scan(string text)
+        {
+            Perform(() =>
+            {
+                var scanner = FindScanner(Platform.VisiblePages.LastOrDefault() ?? Platform.RootPage)
+                    ?? throw new InvalidOperationException("No camera scanner is shown.");
+                scanner.RaiseScanResult(new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE));
+            });
+        }
+
+        private static ZXingScannerView FindScanner(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+            {
+                return null;
+            }
+            if (element is ZXingScannerView scanner)
+            {
+                return scanner;
+            }
+            return ((IElementController)element).LogicalChildren.Select(FindScanner).FirstOrDefault(found => found != null);
+        }
 
         internal static string Describe(ScreenElement e)
         {
@@ -689,6 +714,9 @@ namespace Syriria.Launcher
                         return;
                     case Xamarin.Forms.WebView webView:
                         ReadWeb(webView);
+                        return;
+                    case ZXingScannerView _:
+                        Line("(camera scanner)");
                         return;
                     case Map map:
                         var region = map.VisibleRegion;

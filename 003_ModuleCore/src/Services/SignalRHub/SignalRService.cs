@@ -34,6 +34,7 @@ namespace Module.Core.Services.SignalRHub
         private readonly ISettingsService _settingsService;
         private readonly INavigationService _navigationService;
         private HubConnection _hubConnection;
+        private string _connectionToken;
 
         public SignalRService(ISettingsService settingsService, INavigationService navigationService)
         {
@@ -45,9 +46,10 @@ namespace Module.Core.Services.SignalRHub
         public event Func<string, Task> SuccessCommand;
 
         /// <summary>
-        /// Does nothing while signed out, or while a connection made since the last reset of
-        /// IsSignalRInitialized is still open. Otherwise builds a new connection. A hub that cannot
-        /// be reached is reported and leaves IsSignalRInitialized false, so the next call tries again.
+        /// Does nothing while signed out, or while a connection made for the same sign-in since the
+        /// last reset of IsSignalRInitialized is still open (signing in as another user connects
+        /// again, as that user). Otherwise builds a new connection. A hub that cannot be reached is
+        /// reported and leaves IsSignalRInitialized false, so the next call tries again.
         /// </summary>
         public async Task ConnectAsync()
         {
@@ -57,7 +59,7 @@ namespace Module.Core.Services.SignalRHub
                 return;
             }
 
-            if (_settingsService.IsSignalRInitialized && _hubConnection?.State == HubConnectionState.Connected)
+            if (_settingsService.IsSignalRInitialized && _hubConnection?.State == HubConnectionState.Connected && _connectionToken == token)
             {
                 return;
             }
@@ -82,6 +84,7 @@ namespace Module.Core.Services.SignalRHub
             hubConnection.On<string>(ErrorMethod, message => RaiseAsync(ErrorCommand, message));
 
             _hubConnection = hubConnection;
+            _connectionToken = token;
 
             try
             {
