@@ -87,6 +87,20 @@ namespace Syriria.Tests
             Assert.Contains("Crashes error:", _reported.ToString());
         }
 
+        [Fact]
+        public void Sleep_closes_the_hub_connection_and_resume_opens_it_again()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            Assert.True(new SettingsService().IsSignalRInitialized);
+
+            app.Screen.Sleep();
+            Assert.False(new SettingsService().IsSignalRInitialized);
+
+            app.Screen.Resume();
+            Assert.True(new SettingsService().IsSignalRInitialized);
+            Assert.IsType<HomeView>(app.Screen.CurrentPage);
+        }
+
         private static int ClosedPort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -144,7 +144,7 @@ namespace Module.Core.ViewModels
             IsBusy = true;
 
             IsPinValid = Validate();
-            var result = true;
+            var result = false;
             if (IsPinValid)
             {
                 result = await _nextAction(_pin.Value);
