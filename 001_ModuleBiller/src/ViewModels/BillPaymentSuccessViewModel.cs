@@ -1,33 +1,22 @@
 using Module.Core.Services.Dialog;
 using Module.Core.Services.Settings;
 using Module.Core.Services.User;
-using Module.Core.ViewModels.Base;
 using Prism.Navigation;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Xamarin.Forms;
 
 namespace Module.Biller.ViewModels
 {
     /// <summary>
     /// Backs the screen shown after a bill payment went through; its only action is to close.
     /// </summary>
-    public class BillPaymentSuccessViewModel : ViewModelBase
+    public class BillPaymentSuccessViewModel : BillResultViewModelBase
     {
         public BillPaymentSuccessViewModel(
             INavigationService navigationService,
             ISettingsService settingsService,
             IDialogService dialogService,
             IUserService userService)
-            : base(navigationService, dialogService, userService, settingsService)
+            : base(navigationService, settingsService, dialogService, userService)
         {
-        }
-
-        public ICommand CloseCommand => new Command(async () => await CloseAsync());
-        private async Task CloseAsync()
-        {
-            // Goes to the root page, so the PIN and processing screens are cleared from the stack.
-            await NavigationService.GoBackToRootAsync();
         }
     }
 }

@@ -6,12 +6,9 @@ using Microsoft.AppCenter.Crashes;
 using Module.Biller.Models;
 using Module.Biller.Services;
 using Module.Core.Exceptions;
-using Module.Core.Models.User;
 using Module.Core.Services.Dialog;
 using Module.Core.Services.Settings;
 using Module.Core.Services.User;
-using Module.Core.ViewModels.Base;
-using Module.Core.Validations;
 using Prism.Navigation;
 using Xamarin.Forms;
 
@@ -23,31 +20,13 @@ namespace Module.Biller.ViewModels
     /// Postpaid: the lookup gives the bill, which is paid behind a PIN and the processing, success
     /// and failure screens.
     /// </summary>
-    public class BillerElectricityViewModel : ViewModelBase
+    public class BillerElectricityViewModel : BillerViewModelBase
     {
-        bool _isValid;
         bool _isPrepaid;
-        string _vendor;
-        ValidatableObject<string> _customerNo;
         IEnumerable<BillerItemViewModel> _prepaidOptions;
-        PostpaidViewModel _postpaidModel;
         RequestPrepaidElectricityPaymentCommand _prepaidViewmodel;
         RequestPostpaidElectricityPaymentCommand _postpaidViewmodel;
         PLNPrepaidResponseViewModel _prepaidResponse;
-        readonly IBillerService _billerService;
-
-        public string Vendor
-        {
-            set
-            {
-                _vendor = value;
-                RaisePropertyChanged(() => Vendor);
-            }
-            get
-            {
-                return _vendor;
-            }
-        }
 
         public bool IsPrepaid
         {
@@ -75,64 +54,17 @@ namespace Module.Biller.ViewModels
             }
         }
 
-        public PostpaidViewModel PostpaidModel
-        {
-            set
-            {
-                _postpaidModel = value;
-                RaisePropertyChanged(() => PostpaidModel);
-            }
-            get
-            {
-                return _postpaidModel;
-            }
-        }
-
-        public ValidatableObject<string> CustomerNo
-        {
-            get
-            {
-                return _customerNo;
-            }
-            set
-            {
-                _customerNo = value;
-                RaisePropertyChanged(() => CustomerNo);
-            }
-        }
-
-        public bool IsValid
-        {
-            get
-            {
-                return _isValid;
-            }
-            set
-            {
-                _isValid = value;
-                RaisePropertyChanged(() => IsValid);
-            }
-        }
-
         public BillerElectricityViewModel(
             IBillerService billerService,
             INavigationService navigationService,
             ISettingsService settingsService,
             IDialogService dialogService,
             IUserService userService)
-            : base(navigationService, dialogService, userService, settingsService)
+            : base(billerService, navigationService, settingsService, dialogService, userService)
         {
-            _billerService = billerService;
-            _customerNo = new ValidatableObject<string>();
             // Starts on prepaid tokens.
             _isPrepaid = true;
-            AddValidations();
         }
-
-        public ICommand ValidateCustomerNoCommand => new Command(() =>
-        {
-            ValidateCustomerNo();
-        });
 
         /// <summary>
         /// "prepaid" or "postpaid"; a switch drops the earlier lookup.
@@ -144,46 +76,21 @@ namespace Module.Biller.ViewModels
             PostpaidModel = null;
         });
 
-        public ICommand CheckCommand => new Command(async () =>
-        {
-            await CheckServer();
-        });
-
         public ICommand SelectBillOptionCommand => new Command<BillerItemViewModel>(async (item) =>
         {
             await PrepaidPayment(item);
         });
 
-        public ICommand PostpaidPaymentCommand => new Command(async () =>
+        protected override async Task GetBill(string customerNo)
         {
-            await PostpaidPayment();
-        });
-
-        public override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-
-            Vendor = "e2pay";
-        }
-
-        async Task CheckServer()
-        {
-            IsBusy = true;
-            IsValid = ValidateCustomerNo();
-
-            if (IsValid)
+            if (_isPrepaid)
             {
-                if (_isPrepaid)
-                {
-                    await GetPrepaid(CustomerNo.Value);
-                }
-                else
-                {
-                    await GetPostpaid(CustomerNo.Value);
-                }
+                await GetPrepaid(customerNo);
             }
-
-            IsBusy = false;
+            else
+            {
+                await GetPostpaid(() => _billerService.GetPostpaidElectricityBill(customerNo, _vendor, SettingsService.AuthAccessToken));
+            }
         }
 
         async Task PrepaidPayment(BillerItemViewModel item)
@@ -196,131 +103,48 @@ namespace Module.Biller.ViewModels
                 CustomerNo = _customerNo.Value
             };
 
-            await NavigationService.NavigateAsync("PinView", new NavigationParameters
-            {
-                {
-                    "data",
-                    new PinModel { Title = "Enter PIN Code", NextCommand = async (pin) => await PrepaidPinAction(pin) }
-                }
-            });
+            await OpenPin(PrepaidPinAction);
         }
 
-        async Task PostpaidPayment()
+        protected override void PreparePostpaidPayment()
         {
-            // Nothing happens without a looked-up bill.
-            if (_postpaidModel != null)
+            _postpaidViewmodel = new RequestPostpaidElectricityPaymentCommand
             {
-                _postpaidViewmodel = new RequestPostpaidElectricityPaymentCommand
-                {
-                    Vendor = _vendor,
-                    UserId = SettingsService.AuthData.UserId,
-                    CustomerNo = _customerNo.Value,
-                    CustomerName = _postpaidModel.CustomerName,
-                    CustomerRefNo = _postpaidModel.CustomerRefNo,
-                    AdminFee = _postpaidModel.AdminFee,
-                    BillAmount = _postpaidModel.BillAmount,
-                    BillPeriode = _postpaidModel.BillPeriode,
-                    TotalInvoice = _postpaidModel.TotalInvoice
-                };
-
-                await NavigationService.NavigateAsync("PinView", new NavigationParameters
-                {
-                    {
-                        "data",
-                        new PinModel { Title = "Enter PIN Code", NextCommand = async (pin) => await PostpaidPinAction(pin) }
-                    }
-                });
-            }
+                Vendor = _vendor,
+                UserId = SettingsService.AuthData.UserId,
+                CustomerNo = _customerNo.Value,
+                CustomerName = _postpaidModel.CustomerName,
+                CustomerRefNo = _postpaidModel.CustomerRefNo,
+                AdminFee = _postpaidModel.AdminFee,
+                BillAmount = _postpaidModel.BillAmount,
+                BillPeriode = _postpaidModel.BillPeriode,
+                TotalInvoice = _postpaidModel.TotalInvoice
+            };
         }
 
         private async Task<bool> PrepaidPinAction(string pin)
         {
-            if (_prepaidViewmodel == null)
-            {
-                await DialogService.ShowAlertAsync($"Data in Null", "Error Occurred", "OK");
-                return false;
-            }
-
-            _prepaidViewmodel.Key = pin;
-
             // The receipt screen looks the purchase up again by its transaction id.
-            var model = new ProcessingBillModel
+            return await ProcessBehindPin(_prepaidViewmodel, () => _prepaidViewmodel.Key = pin, ProcessPrepaidBill, async () =>
             {
-                ProcessCommand = async () =>
+                await NavigationService.NavigateAsync("BillerPrepaidElectricityPaidView", new NavigationParameters
                 {
-                    return await ProcessPrepaidBill();
-                },
-
-                SuccessCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillerPrepaidElectricityPaidView", new NavigationParameters
                     {
-                        {
-                            "data",
-                            _prepaidResponse?.TransactionId
-                        }
-                    });
-                },
-
-                FailedCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentFailedView");
-                },
-            };
-
-            await NavigationService.NavigateAsync("ProcessingBillView", new NavigationParameters
-            {
-                {
-                    "data",
-                    model
-                }
+                        "data",
+                        _prepaidResponse?.TransactionId
+                    }
+                });
             });
-
-            return true;
         }
 
-        private async Task<bool> PostpaidPinAction(string pin)
+        protected override async Task<bool> PostpaidPinAction(string pin)
         {
-            if (_postpaidViewmodel == null)
-            {
-                await DialogService.ShowAlertAsync($"Data in Null", "Error Occurred", "OK");
-                return false;
-            }
-
-            _postpaidViewmodel.Key = pin;
-
-            var model = new ProcessingBillModel
-            {
-                ProcessCommand = async () =>
-                {
-                    return await ProcessPostpaidBill();
-                },
-
-                SuccessCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentSuccessView");
-                },
-
-                FailedCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentFailedView");
-                },
-            };
-
-            await NavigationService.NavigateAsync("ProcessingBillView", new NavigationParameters
-            {
-                {
-                    "data",
-                    model
-                }
-            });
-
-            return true;
+            return await ProcessBehindPin(_postpaidViewmodel, () => _postpaidViewmodel.Key = pin, ProcessPostpaidBill, ShowBillPaid);
         }
 
         private async Task<bool> ProcessPrepaidBill()
         {
-            try
+            return await Pay(async () =>
             {
                 // Item1 is the service error and Item2 the purchase.
                 var result = await _billerService
@@ -329,56 +153,15 @@ namespace Module.Biller.ViewModels
                 if (result.Item1 is null)
                 {
                     _prepaidResponse = result.Item2;
-                    return true;
                 }
-                else
-                {
-                    await DialogService.ShowAlertAsync(result.Item1.Message, "Error", "Ok");
-                }
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
 
-            return false;
+                return result.Item1;
+            });
         }
 
         private async Task<bool> ProcessPostpaidBill()
         {
-            try
-            {
-                var result = await _billerService
-                   .PayPostpaidElectricityBill(_postpaidViewmodel, SettingsService.AuthAccessToken);
-
-                if (result is null)
-                {
-                    return true;
-                }
-                else
-                {
-                    await DialogService.ShowAlertAsync(result.Message, "Error", "Ok");
-                }
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-
-            return false;
-        }
-
-        bool ValidateCustomerNo()
-        {
-            return _customerNo.Validate(null);
+            return await Pay(() => _billerService.PayPostpaidElectricityBill(_postpaidViewmodel, SettingsService.AuthAccessToken));
         }
 
         async Task GetPrepaid(string customerNo)
@@ -405,40 +188,6 @@ namespace Module.Biller.ViewModels
             {
                 Crashes.TrackError(ex);
             }
-        }
-
-        async Task GetPostpaid(string customerNo)
-        {
-            try
-            {
-                var result = await _billerService.GetPostpaidElectricityBill(customerNo, _vendor, SettingsService.AuthAccessToken);
-
-                // A non-empty ErrorMessage means no bill, so there is nothing to pay.
-                if (!string.IsNullOrEmpty(result.ErrorMessage))
-                {
-                    await DialogService.ShowAlertAsync(result.ErrorMessage, "Info", "OK");
-                    PostpaidModel = null;
-                    return;
-                }
-
-                PostpaidModel = result;
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-        }
-
-        void AddValidations()
-        {
-            _customerNo.Validations.Add(new IsNotNullOrEmptyRule<string>
-            {
-                ValidationMessage = "No Customer is required."
-            });
         }
     }
 }

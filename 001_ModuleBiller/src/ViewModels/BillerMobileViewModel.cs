@@ -9,12 +9,9 @@ using Module.Biller.Services;
 using Module.Core.Exceptions;
 using Module.Core.Extensions;
 using Module.Core.Models;
-using Module.Core.Models.User;
 using Module.Core.Services.Dialog;
 using Module.Core.Services.Settings;
 using Module.Core.Services.User;
-using Module.Core.ViewModels.Base;
-using Module.Core.Validations;
 using Newtonsoft.Json;
 using Prism.Navigation;
 using Xamarin.Forms;
@@ -28,33 +25,15 @@ namespace Module.Biller.ViewModels
     /// operators' list is tapped, the lookup gives the bill, which is paid behind a PIN and the
     /// processing, success and failure screens.
     /// </summary>
-    public class BillerMobileViewModel : ViewModelBase
+    public class BillerMobileViewModel : BillerViewModelBase
     {
-        bool _isValid;
         string _mode;
-        string _vendor;
-        ValidatableObject<string> _customerNo;
         IEnumerable<BillerItemViewModel> _options;
         BillerItemViewModel _selectedOption;
         BillerCompanyViewModel _company;
         BillerListViewModel _billerList;
-        PostpaidViewModel _postpaidModel;
         RequestPrepaidMobilePaymentCommand _prepaidViewmodel;
         RequestPostpaidMobilePaymentCommand _postpaidViewmodel;
-        readonly IBillerService _billerService;
-
-        public string Vendor
-        {
-            set
-            {
-                _vendor = value;
-                RaisePropertyChanged(() => Vendor);
-            }
-            get
-            {
-                return _vendor;
-            }
-        }
 
         /// <summary>
         /// Prepaid: the operator's options for the number. Postpaid: every operator's products.
@@ -85,56 +64,14 @@ namespace Module.Biller.ViewModels
             }
         }
 
-        public PostpaidViewModel PostpaidModel
-        {
-            set
-            {
-                _postpaidModel = value;
-                RaisePropertyChanged(() => PostpaidModel);
-            }
-            get
-            {
-                return _postpaidModel;
-            }
-        }
-
-        public ValidatableObject<string> CustomerNo
-        {
-            get
-            {
-                return _customerNo;
-            }
-            set
-            {
-                _customerNo = value;
-                RaisePropertyChanged(() => CustomerNo);
-            }
-        }
-
-        public bool IsValid
-        {
-            get
-            {
-                return _isValid;
-            }
-            set
-            {
-                _isValid = value;
-                RaisePropertyChanged(() => IsValid);
-            }
-        }
-
         public BillerMobileViewModel(
             IBillerService billerService,
             INavigationService navigationService,
             ISettingsService settingsService,
             IDialogService dialogService,
             IUserService userService)
-            : base(navigationService, dialogService, userService, settingsService)
+            : base(billerService, navigationService, settingsService, dialogService, userService)
         {
-            _billerService = billerService;
-            _customerNo = new ValidatableObject<string>();
-            AddValidations();
         }
 
         public ICommand PhoneSelectedCommand => new Command<string>((phone) =>
@@ -150,31 +87,14 @@ namespace Module.Biller.ViewModels
             await NavigationService.NavigateAsync("ContactView");
         });
 
-        public ICommand ValidateCustomerNoCommand => new Command(() =>
-        {
-            ValidateCustomerNo();
-        });
-
-        public ICommand CheckCommand => new Command(async () =>
-        {
-            await CheckServer();
-        });
-
         public ICommand SelectBillOptionCommand => new Command<BillerItemViewModel>(async (item) =>
         {
             await SelectBillOption(item);
         });
 
-        public ICommand PostpaidPaymentCommand => new Command(async () =>
-        {
-            await PostpaidPayment();
-        });
-
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
             base.OnNavigatedTo(parameters);
-
-            Vendor = "e2pay";
 
             // Only set when arriving from the biller menu; a return from the contact, PIN or
             // result screens keeps the mode and what was looked up.
@@ -192,32 +112,24 @@ namespace Module.Biller.ViewModels
             }
         }
 
-        async Task CheckServer()
+        protected override async Task GetBill(string customerNo)
         {
-            IsBusy = true;
-            IsValid = ValidateCustomerNo();
-
-            if (IsValid)
+            if (_mode == "postpaid")
             {
-                if (_mode == "postpaid")
+                // The bill is looked up for the tapped product.
+                if (_selectedOption == null)
                 {
-                    // The bill is looked up for the tapped product.
-                    if (_selectedOption == null)
-                    {
-                        await DialogService.ShowAlertAsync("Pilih produk terlebih dahulu.", "Info", "OK");
-                    }
-                    else
-                    {
-                        await GetPostpaid(CustomerNo.Value);
-                    }
+                    await DialogService.ShowAlertAsync("Pilih produk terlebih dahulu.", "Info", "OK");
                 }
                 else
                 {
-                    await GetPrepaid(CustomerNo.Value);
+                    await GetPostpaid(() => _billerService.GetPostpaidMobileBill(customerNo, _company.CompanyCode, _selectedOption.ItemCode, _vendor, SettingsService.AuthAccessToken));
                 }
             }
-
-            IsBusy = false;
+            else
+            {
+                await GetPrepaid(customerNo);
+            }
         }
 
         async Task SelectBillOption(BillerItemViewModel item)
@@ -241,183 +153,49 @@ namespace Module.Biller.ViewModels
                 CustomerNo = _customerNo.Value
             };
 
-            await NavigationService.NavigateAsync("PinView", new NavigationParameters
-            {
-                {
-                    "data",
-                    new PinModel { Title = "Enter PIN Code", NextCommand = async (pin) => await PrepaidPinAction(pin) }
-                }
-            });
+            await OpenPin(PrepaidPinAction);
         }
 
-        async Task PostpaidPayment()
+        protected override void PreparePostpaidPayment()
         {
-            // Nothing happens without a looked-up bill.
-            if (_postpaidModel != null)
+            _postpaidViewmodel = new RequestPostpaidMobilePaymentCommand
             {
-                _postpaidViewmodel = new RequestPostpaidMobilePaymentCommand
-                {
-                    Company = _company.CompanyCode,
-                    Product = _selectedOption.ItemCode,
-                    Vendor = _vendor,
-                    UserId = SettingsService.AuthData.UserId,
-                    CustomerNo = _customerNo.Value,
-                    CustomerName = _postpaidModel.CustomerName,
-                    CustomerRefNo = _postpaidModel.CustomerRefNo,
-                    AdminFee = _postpaidModel.AdminFee,
-                    BillAmount = _postpaidModel.BillAmount,
-                    BillPeriode = _postpaidModel.BillPeriode,
-                    TotalInvoice = _postpaidModel.TotalInvoice
-                };
-
-                await NavigationService.NavigateAsync("PinView", new NavigationParameters
-                {
-                    {
-                        "data",
-                        new PinModel { Title = "Enter PIN Code", NextCommand = async (pin) => await PostpaidPinAction(pin) }
-                    }
-                });
-            }
+                Company = _company.CompanyCode,
+                Product = _selectedOption.ItemCode,
+                Vendor = _vendor,
+                UserId = SettingsService.AuthData.UserId,
+                CustomerNo = _customerNo.Value,
+                CustomerName = _postpaidModel.CustomerName,
+                CustomerRefNo = _postpaidModel.CustomerRefNo,
+                AdminFee = _postpaidModel.AdminFee,
+                BillAmount = _postpaidModel.BillAmount,
+                BillPeriode = _postpaidModel.BillPeriode,
+                TotalInvoice = _postpaidModel.TotalInvoice
+            };
         }
 
         private async Task<bool> PrepaidPinAction(string pin)
         {
-            if (_prepaidViewmodel == null)
-            {
-                await DialogService.ShowAlertAsync($"Data in Null", "Error Occurred", "OK");
-                return false;
-            }
-
-            _prepaidViewmodel.Key = pin;
-
             // A prepaid top-up is only requested here; the operator credits it afterwards.
-            var model = new ProcessingBillModel
+            return await ProcessBehindPin(_prepaidViewmodel, () => _prepaidViewmodel.Key = pin, ProcessPrepaidBill, async () =>
             {
-                ProcessCommand = async () =>
-                {
-                    return await ProcessPrepaidBill();
-                },
-
-                SuccessCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("PrepaidTopupRequestedView");
-                },
-
-                FailedCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentFailedView");
-                },
-            };
-
-            await NavigationService.NavigateAsync("ProcessingBillView", new NavigationParameters
-            {
-                {
-                    "data",
-                    model
-                }
+                await NavigationService.NavigateAsync("PrepaidTopupRequestedView");
             });
-
-            return true;
         }
 
-        private async Task<bool> PostpaidPinAction(string pin)
+        protected override async Task<bool> PostpaidPinAction(string pin)
         {
-            if (_postpaidViewmodel == null)
-            {
-                await DialogService.ShowAlertAsync($"Data in Null", "Error Occurred", "OK");
-                return false;
-            }
-
-            _postpaidViewmodel.Key = pin;
-
-            var model = new ProcessingBillModel
-            {
-                ProcessCommand = async () =>
-                {
-                    return await ProcessPostpaidBill();
-                },
-
-                SuccessCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentSuccessView");
-                },
-
-                FailedCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentFailedView");
-                },
-            };
-
-            await NavigationService.NavigateAsync("ProcessingBillView", new NavigationParameters
-            {
-                {
-                    "data",
-                    model
-                }
-            });
-
-            return true;
+            return await ProcessBehindPin(_postpaidViewmodel, () => _postpaidViewmodel.Key = pin, ProcessPostpaidBill, ShowBillPaid);
         }
 
         private async Task<bool> ProcessPrepaidBill()
         {
-            try
-            {
-                var result = await _billerService
-                   .PayPrepaidMobileBill(_prepaidViewmodel, SettingsService.AuthAccessToken);
-
-                if (result is null)
-                {
-                    return true;
-                }
-                else
-                {
-                    await DialogService.ShowAlertAsync(result.Message, "Error", "Ok");
-                }
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-
-            return false;
+            return await Pay(() => _billerService.PayPrepaidMobileBill(_prepaidViewmodel, SettingsService.AuthAccessToken));
         }
 
         private async Task<bool> ProcessPostpaidBill()
         {
-            try
-            {
-                var result = await _billerService
-                   .PayPostpaidMobileBill(_postpaidViewmodel, SettingsService.AuthAccessToken);
-
-                if (result is null)
-                {
-                    return true;
-                }
-                else
-                {
-                    await DialogService.ShowAlertAsync(result.Message, "Error", "Ok");
-                }
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-
-            return false;
-        }
-
-        bool ValidateCustomerNo()
-        {
-            return _customerNo.Validate(null);
+            return await Pay(() => _billerService.PayPostpaidMobileBill(_postpaidViewmodel, SettingsService.AuthAccessToken));
         }
 
         async Task GetPostpaidList()
@@ -465,40 +243,6 @@ namespace Module.Biller.ViewModels
             {
                 Crashes.TrackError(ex);
             }
-        }
-
-        async Task GetPostpaid(string customerNo)
-        {
-            try
-            {
-                var result = await _billerService.GetPostpaidMobileBill(customerNo, _company.CompanyCode, _selectedOption.ItemCode, _vendor, SettingsService.AuthAccessToken);
-
-                // A non-empty ErrorMessage means no bill, so there is nothing to pay.
-                if (!string.IsNullOrEmpty(result.ErrorMessage))
-                {
-                    await DialogService.ShowAlertAsync(result.ErrorMessage, "Info", "OK");
-                    PostpaidModel = null;
-                    return;
-                }
-
-                PostpaidModel = result;
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-        }
-
-        void AddValidations()
-        {
-            _customerNo.Validations.Add(new IsNotNullOrEmptyRule<string>
-            {
-                ValidationMessage = "No Customer is required."
-            });
         }
     }
 }

@@ -1,18 +1,10 @@
-using System;
 using System.Threading.Tasks;
-using System.Windows.Input;
-using Microsoft.AppCenter.Crashes;
 using Module.Biller.Models;
 using Module.Biller.Services;
-using Module.Core.Exceptions;
-using Module.Core.Models.User;
 using Module.Core.Services.Dialog;
 using Module.Core.Services.Settings;
 using Module.Core.Services.User;
-using Module.Core.ViewModels.Base;
-using Module.Core.Validations;
 using Prism.Navigation;
-using Xamarin.Forms;
 
 namespace Module.Biller.ViewModels
 {
@@ -20,66 +12,9 @@ namespace Module.Biller.ViewModels
     /// Looks up a Telkom landline bill by customer number, then pays it behind a PIN and the
     /// processing, success and failure screens.
     /// </summary>
-    public class BillerTelkomViewModel : ViewModelBase
+    public class BillerTelkomViewModel : BillerViewModelBase
     {
-        bool _isValid;
-        string _vendor;
-        ValidatableObject<string> _customerNo;
-        PostpaidViewModel _postpaidModel;
         RequestPostpaidTelkomPaymentCommand _viewmodel;
-        readonly IBillerService _billerService;
-
-        public string Vendor
-        {
-            set
-            {
-                _vendor = value;
-                RaisePropertyChanged(() => Vendor);
-            }
-            get
-            {
-                return _vendor;
-            }
-        }
-
-        public PostpaidViewModel PostpaidModel
-        {
-            set
-            {
-                _postpaidModel = value;
-                RaisePropertyChanged(() => PostpaidModel);
-            }
-            get
-            {
-                return _postpaidModel;
-            }
-        }
-
-        public ValidatableObject<string> CustomerNo
-        {
-            get
-            {
-                return _customerNo;
-            }
-            set
-            {
-                _customerNo = value;
-                RaisePropertyChanged(() => CustomerNo);
-            }
-        }
-
-        public bool IsValid
-        {
-            get
-            {
-                return _isValid;
-            }
-            set
-            {
-                _isValid = value;
-                RaisePropertyChanged(() => IsValid);
-            }
-        }
 
         public BillerTelkomViewModel(
             IBillerService billerService,
@@ -87,180 +22,39 @@ namespace Module.Biller.ViewModels
             ISettingsService settingsService,
             IDialogService dialogService,
             IUserService userService)
-            : base(navigationService, dialogService, userService, settingsService)
+            : base(billerService, navigationService, settingsService, dialogService, userService)
         {
-            _billerService = billerService;
-            _customerNo = new ValidatableObject<string>();
-            AddValidations();
         }
 
-        public ICommand ValidateCustomerNoCommand => new Command(() =>
+        protected override async Task GetBill(string customerNo)
         {
-            ValidateCustomerNo();
-        });
-
-        public ICommand PostpaidPaymentCommand => new Command(async () =>
-        {
-            await PostpaidPayment();
-        });
-
-        public ICommand CheckCommand => new Command(async () =>
-        {
-            await CheckServer();
-        });
-
-        public override void OnNavigatedTo(INavigationParameters parameters)
-        {
-            base.OnNavigatedTo(parameters);
-
-            Vendor = "e2pay";
+            await GetPostpaid(() => _billerService.GetPostpaidTelkomBill(customerNo, _vendor, SettingsService.AuthAccessToken));
         }
 
-        async Task CheckServer()
+        protected override void PreparePostpaidPayment()
         {
-            IsBusy = true;
-            IsValid = ValidateCustomerNo();
-
-            if (IsValid)
+            _viewmodel = new RequestPostpaidTelkomPaymentCommand
             {
-                await GetPostpaid(CustomerNo.Value);
-            }
-
-            IsBusy = false;
-        }
-
-        async Task PostpaidPayment()
-        {
-            // Nothing happens without a looked-up bill.
-            if (_postpaidModel != null)
-            {
-                _viewmodel = new RequestPostpaidTelkomPaymentCommand
-                {
-                    Vendor = _vendor,
-                    UserId = SettingsService.AuthData.UserId,
-                    CustomerNo = _customerNo.Value,
-                    CustomerName = _postpaidModel.CustomerName,
-                    CustomerRefNo = _postpaidModel.CustomerRefNo,
-                    AdminFee = _postpaidModel.AdminFee,
-                    BillAmount = _postpaidModel.BillAmount,
-                    BillPeriode = _postpaidModel.BillPeriode,
-                    TotalInvoice = _postpaidModel.TotalInvoice
-                };
-
-                await NavigationService.NavigateAsync("PinView", new NavigationParameters
-                {
-                    {
-                        "data",
-                        new PinModel { Title = "Enter PIN Code", NextCommand = async (pin) => await PinAction(pin) }
-                    }
-                });
-            }
-        }
-
-        private async Task<bool> PinAction(string pin)
-        {
-            if (_viewmodel == null)
-            {
-                await DialogService.ShowAlertAsync($"Data in Null", "Error Occurred", "OK");
-                return false;
-            }
-
-            _viewmodel.Key = pin;
-
-            var model = new ProcessingBillModel
-            {
-                ProcessCommand = async () =>
-                {
-                    return await ProcessPostpaidBill();
-                },
-
-                SuccessCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentSuccessView");
-                },
-
-                FailedCommand = async () =>
-                {
-                    await NavigationService.NavigateAsync("BillPaymentFailedView");
-                },
+                Vendor = _vendor,
+                UserId = SettingsService.AuthData.UserId,
+                CustomerNo = _customerNo.Value,
+                CustomerName = _postpaidModel.CustomerName,
+                CustomerRefNo = _postpaidModel.CustomerRefNo,
+                AdminFee = _postpaidModel.AdminFee,
+                BillAmount = _postpaidModel.BillAmount,
+                BillPeriode = _postpaidModel.BillPeriode,
+                TotalInvoice = _postpaidModel.TotalInvoice
             };
+        }
 
-            await NavigationService.NavigateAsync("ProcessingBillView", new NavigationParameters
-            {
-                {
-                    "data",
-                    model
-                }
-            });
-
-            return true;
+        protected override async Task<bool> PostpaidPinAction(string pin)
+        {
+            return await ProcessBehindPin(_viewmodel, () => _viewmodel.Key = pin, ProcessPostpaidBill, ShowBillPaid);
         }
 
         private async Task<bool> ProcessPostpaidBill()
         {
-            try
-            {
-                var result = await _billerService
-                   .PayPostpaidTelkomBill(_viewmodel, SettingsService.AuthAccessToken);
-
-                if (result is null)
-                {
-                    return true;
-                }
-                else
-                {
-                    await DialogService.ShowAlertAsync(result.Message, "Error", "Ok");
-                }
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-
-            return false;
-        }
-
-        bool ValidateCustomerNo()
-        {
-            return _customerNo.Validate(null);
-        }
-
-        async Task GetPostpaid(string customerNo)
-        {
-            try
-            {
-                var result = await _billerService.GetPostpaidTelkomBill(customerNo, _vendor, SettingsService.AuthAccessToken);
-
-                // A non-empty ErrorMessage means no bill, so there is nothing to pay.
-                if (!string.IsNullOrEmpty(result.ErrorMessage))
-                {
-                    await DialogService.ShowAlertAsync(result.ErrorMessage, "Info", "OK");
-                    PostpaidModel = null;
-                    return;
-                }
-
-                PostpaidModel = result;
-            }
-            catch (ServiceAuthenticationException)
-            {
-                await CheckAuthentication();
-            }
-            catch (Exception ex)
-            {
-                Crashes.TrackError(ex);
-            }
-        }
-
-        void AddValidations()
-        {
-            _customerNo.Validations.Add(new IsNotNullOrEmptyRule<string>
-            {
-                ValidationMessage = "No Customer is required."
-            });
+            return await Pay(() => _billerService.PayPostpaidTelkomBill(_viewmodel, SettingsService.AuthAccessToken));
         }
     }
 }
