@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using Module.Core.Models.User;
+using Module.Identity.Views;
+using Module.Ordering.Views.Payment;
+using Syriria.Droid.Activities;
 using Syriria.Data;
 using Syriria.Launcher;
 using Syriria.Views;
@@ -77,7 +80,7 @@ namespace Syriria.Tests
         }
 
         [Fact]
-        public void Settings_in_the_main_shell_opens_the_settings_list()
+        public void Settings_in_the_main_shell_lists_its_rows_and_a_row_opens_its_screen()
         {
             var screen = _session.Home();
 
@@ -86,6 +89,25 @@ namespace Syriria.Tests
             Assert.IsType<SettingsView>(screen.CurrentPage);
             var rows = screen.Elements.Where(e => e.Kind == "row").Select(e => e.Text).ToArray();
             Assert.Equal(new[] { "Change PIN", "Sign Out" }, rows);
+
+            screen.TapText("Change PIN");
+            Assert.IsType<ChangePinView>(screen.CurrentPage);
+        }
+
+        [Fact]
+        public void Home_shows_the_role_tiles_on_a_cold_start_with_a_stored_sign_in_and_after_a_page_opened_over_it_is_closed()
+        {
+            var screen = Screen.Launch<MainActivity>();
+            Assert.IsType<HomeView>(screen.CurrentPage);
+            Assert.True(screen.Shows("{MounTPS}"), screen.Render());
+
+            screen.TapText("Scan QR");
+            screen.Scan("{\"Name\":\"DirectOrdering\",\"Data\":\"1\"}");
+            Assert.IsType<PaymentDetailsView>(screen.CurrentPage);
+            screen.Back();
+
+            Assert.IsType<HomeView>(screen.CurrentPage);
+            Assert.True(screen.Shows("{MounTPS}"), screen.Render());
         }
     }
 

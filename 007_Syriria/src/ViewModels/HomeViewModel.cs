@@ -408,7 +408,7 @@ namespace Syriria.ViewModels
         /// Builds all menus, stores them in settings, and sends the current role's tab list over
         /// MessagingCenter.
         /// </summary>
-        private void InitializeMenu()
+        public void InitializeMenu()
         {
             var menu = AppMenuData.Fetch(SettingsService.AuthData, SubscriptionSettingId);
             SettingsService.Menu = menu;

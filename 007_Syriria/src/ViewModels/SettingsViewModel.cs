@@ -9,6 +9,9 @@ using Module.Core.ViewModels.Base;
 using Module.Core.Views;
 using Prism.Navigation;
 using System.Collections.Generic;
+using System.Windows.Input;
+using Xamarin.Forms;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Syriria.ViewModels
 {
@@ -28,6 +31,12 @@ namespace Syriria.ViewModels
                 RaisePropertyChanged(() => Menus);
             }
         }
+
+        /// <summary>
+        /// Opens the page a row names, with the row's data as "data".
+        /// </summary>
+        public ICommand NavigateCommand => new Command<Menu>(async (menu) =>
+            await NavigationService.NavigateAsync(menu.MenuData.Location, new NavigationParameters { { "data", menu.MenuData.Data } }));
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {

@@ -461,6 +461,13 @@ namespace Syriria.Views
                 ((HomeViewModel)BindingContext).WebViewCommand.Execute(a);
             });
 
+            // Menus sent while the page was hidden were missed, so a page without tiles asks for
+            // them again.
+            if (wrapLayout.Children.Count == 0 && ((HomeViewModel)BindingContext).Menus != null)
+            {
+                ((HomeViewModel)BindingContext).InitializeMenu();
+            }
+
             base.OnAppearing();
         }
 

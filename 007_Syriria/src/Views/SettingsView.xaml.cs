@@ -1,5 +1,8 @@
+using Module.Core.Views.Templates;
+using Syriria.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Menu = Module.Core.Models.Menu.Menu;
 
 namespace Syriria.Views
 {
@@ -11,6 +14,23 @@ namespace Syriria.Views
             // The markup binds Menus but sets no view model, so BindingContext must come from
             // elsewhere.
             InitializeComponent();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            // Subscribed only while the page is shown, so a row tapped on another page opens nothing
+            // here.
+            MessagingCenter.Subscribe<MenuTemplate, Menu>(this, "SelectMenu", (sender, arg) =>
+            {
+                ((SettingsViewModel)BindingContext).NavigateCommand.Execute(arg);
+            });
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            MessagingCenter.Unsubscribe<MenuTemplate, Menu>(this, "SelectMenu");
         }
     }
 }
