@@ -130,6 +130,31 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void Activating_Finnet_refuses_a_wrong_code_then_takes_the_SMS_code_and_lists_the_wallet_linked()
+        {
+            using var app = new AppSession().SignIn("081100000005", "555555");
+            var s = app.Screen;
+            s.TapText("Rp50.000");
+            s.TapText("Activate Finnet");
+            Assert.IsType<DeviceVerificationView>(s.CurrentPage);
+            var code = app.LastCode("081100000005");
+
+            s.Type(1, code == "0000" ? "1111" : "0000");
+            s.TapText("Submit");
+            Assert.Equal("Aktivasi Finnet gagal, kode verifikasi tidak diterima.", LastAlert());
+            lock (app.Server.Store.Gate)
+            {
+                Assert.False(app.Server.Store.WalletOf("u-0005", "finnet").IsLinked);
+            }
+
+            s.Type(1, code);
+            s.TapText("Submit");
+            Assert.Equal("Aktivasi Finnet Berhasil", LastAlert());
+            Assert.IsType<WalletListView>(s.CurrentPage);
+            Assert.False(s.Shows("Activate Finnet"), s.Render());
+        }
+
+        [Fact]
         public void Adding_a_bank_account_checks_the_number_asks_the_PIN_and_lists_it()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");

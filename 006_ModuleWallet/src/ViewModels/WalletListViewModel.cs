@@ -219,6 +219,19 @@ namespace Module.Wallet.ViewModels
                     DorvenorPayBalance = jakcarta.Balance;
                     DorvenorPayActivated = jakcarta.IsLinked;
                 }
+
+                var finnet = wallets.SingleOrDefault(x => x.Provider == "finnet");
+
+                if (finnet == null)
+                {
+                    FinnetActivated = false;
+                    FinnetBalance = 0;
+                }
+                else
+                {
+                    FinnetBalance = finnet.Balance;
+                    FinnetActivated = finnet.IsLinked;
+                }
             }
             catch (ServiceAuthenticationException ex)
             {
@@ -260,6 +273,18 @@ namespace Module.Wallet.ViewModels
                     await NavigationService.GoBackToRootAsync();
                     return;
                 }
+
+                // The code sent by SMS completes the linking, together with the reply's custStatusCode.
+                var model = new DeviceVerificationModel
+                {
+                    Description = "Enter the code we sent via SMS to your registered phone number",
+                    NextAction = async (string code) => await FinnetConfirmAction(code, result.custStatusCode),
+                    ResendAction = async () => await _walletService.FinnetActivation(command, SettingsService.AuthAccessToken) != null,
+                    MaxLength = 4
+                };
+                var navigationParameter = new NavigationParameters();
+                navigationParameter.Add("data", model);
+                await NavigationService.NavigateAsync("DeviceVerificationView", navigationParameter);
             }
             catch (ServiceAuthenticationException ex)
             {
@@ -268,6 +293,33 @@ namespace Module.Wallet.ViewModels
             catch (Exception exception)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(exception);
+            }
+        }
+
+        /// <summary>
+        /// A refused code keeps the user on the code screen; on success the wallet list is shown
+        /// again, which reloads it.
+        /// </summary>
+        async Task FinnetConfirmAction(string code, string custStatusCode)
+        {
+            try
+            {
+                var command = new FinnetConfirmationCommand(UserInfos.PhoneNumber, code, custStatusCode, UserInfos.FullName);
+                if (!await _walletService.FinnetConfirmation(command, SettingsService.AuthAccessToken))
+                {
+                    await DialogService.ShowAlertAsync("Aktivasi Finnet gagal, kode verifikasi tidak diterima.", "Error", "OK");
+                    return;
+                }
+                await DialogService.ShowAlertAsync("Aktivasi Finnet Berhasil", "Info", "OK");
+                await NavigationService.GoBackAsync();
+            }
+            catch (ServiceAuthenticationException)
+            {
+                await CheckAuthentication();
+            }
+            catch (Exception e)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }
 
