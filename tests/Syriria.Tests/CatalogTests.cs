@@ -81,6 +81,33 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void Home_opens_the_catalogue_with_each_subtype_s_items_and_an_item_shows_its_sizes_at_the_role_s_price()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            app.Screen.TapText("Katalog");
+
+            Assert.IsType<MaterialItemListView>(app.Screen.CurrentPage);
+            Assert.True(app.Screen.Shows("Kertas"), app.Screen.Render());
+            Assert.True(app.Screen.Shows("Kardus Bekas"), app.Screen.Render());
+            app.Screen.TapText("Botol PET");
+            Assert.True(app.Screen.Shows($"Rp {34000:N0}") && app.Screen.Shows("per karung"), app.Screen.Render());
+            app.Screen.TapText("Tutup");
+            Assert.False(app.Screen.Shows("per karung"), app.Screen.Render());
+            Assert.Empty(app.Screen.Errors);
+        }
+
+        [Fact]
+        public void Without_GPS_access_the_catalogue_from_Home_sends_the_user_back_home()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            new SettingsService().AllowGpsLocation = false;
+            app.Screen.TapText("Katalog");
+
+            Assert.Contains(Dialogs.Shown, d => d.Message == "Allow GPS Access to use");
+            Assert.IsType<HomeView>(app.Screen.CurrentPage);
+        }
+
+        [Fact]
         public void Without_GPS_access_the_catalogue_sends_the_user_back_home()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");

@@ -12,6 +12,7 @@ using Module.Core.ViewModels.Base;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -182,7 +183,14 @@ namespace Module.Catalog.ViewModels
             try
             {
                 IsBusy = true;
-
+                // The groups come without their items, so each subtype's items are fetched at the
+                // price type given as "data", for the region found from GPS.
+                var groups = await _catalogService.GetMaterialGroup(SettingsService.AuthAccessToken);
+                foreach (var subType in groups.SelectMany(x => x.CatalogSubTypes))
+                {
+                    subType.CatalogItems = (await _catalogService.GetMaterialItems(subType.SubTypeGroup, _geocoding.AreaLevel1, _typeName, SettingsService.AuthAccessToken)).ToList();
+                }
+                CatalogTypeGroups = groups;
                 IsBusy = false;
             }
             catch (ServiceAuthenticationException)
