@@ -366,6 +366,42 @@ namespace Syriria.Tests
             Assert.False(screen.Shows("Berhenti Berlangganan"), screen.Render());
         }
 
+        /// <summary>The map is moved, then a searched place is taken; an earlier date may still be chosen
+        /// after a later one; no time slot, no next step.</summary>
+        [Fact]
+        public void A_user_schedules_a_pickup_at_a_searched_place_on_a_chosen_date_and_time_slot()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var screen = app.Screen;
+            void TypeIn(string kind, string text) => screen.Type(screen.Elements.First(e => e.Kind == kind).Number, text);
+            screen.TapText("Schedule Pickup");
+            Assert.True(screen.Shows("Jl. M.H. Thamrin"), screen.Render());
+            TypeIn("map", "-6.2443,106.8006");
+            Assert.True(screen.Shows("Jl. Melawai Raya"), screen.Render());
+            screen.TapText("Search Location");
+            screen.TypeInto("Search Location", "Kemang");
+            screen.TapText("Kemang");
+            Assert.True(screen.Shows("Jl. Kemang Raya"), screen.Render());
+            screen.TapText("Schedule");
+
+            TypeIn("date", DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"));
+            TypeIn("date", DateTime.Today.AddDays(2).ToString("yyyy-MM-dd"));
+            Assert.Contains("<Schedule> (disabled)", screen.Render());
+            screen.TypeInto("Select a pickup time", "Noon 11AM-2PM");
+            screen.TypeInto("Notes", "Dua karung PET");
+            screen.TapText("Schedule");
+            Assert.True(screen.Shows("Confirm pickup schedule"), screen.Render());
+            screen.TapText("Schedule");
+
+            Assert.Equal("Thanks, Your order has been scheduled.", LastAlert());
+            Assert.IsType<Syriria.Views.HomeView>(screen.CurrentPage);
+            var order = app.Server.Store.Orders.Single();
+            Assert.Equal(("u-0001", "Mampang Prapatan"), (order.RecipientId, order.AreaLevel3));
+            Assert.StartsWith("Jl. Kemang Raya", order.SchedulePickup.Address);
+            Assert.Equal((DateTime.Today.AddDays(2), "Noon 11AM-2PM", "Dua karung PET"),
+                (order.SchedulePickup.ScheduledDate, order.SchedulePickup.ScheduledTime, order.SchedulePickup.Notes));
+        }
+
         [Fact]
         public void A_collector_finds_a_subscriber_nearby_and_records_the_pickup_by_scanning_their_QR_once_a_day()
         {

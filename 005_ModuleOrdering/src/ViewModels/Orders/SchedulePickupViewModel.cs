@@ -153,7 +153,12 @@ namespace Module.Ordering.ViewModels.Orders
         {
             base.OnNavigatedTo(parameters);
 
-            Initialize();
+            // Coming back from the search screen moves the map to the chosen place; the wizard
+            // itself is set up only once.
+            if (parameters["data"] is GooglePlace place)
+                ChangeMapPositionAsync(place);
+            else if (Step == 0)
+                Initialize();
         }
         #endregion
 
@@ -162,6 +167,7 @@ namespace Module.Ordering.ViewModels.Orders
         /// </summary>
         public async Task Initialize()
         {
+            UserInfos = SettingsService.AuthData;
             // The last GPS fix is read before the permission setting is checked. When GPS is not
             // allowed, the method returns early, the map is never centred or wired, and Step stays
             // 0.
