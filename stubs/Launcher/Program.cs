@@ -14,6 +14,7 @@ namespace Syriria.Launcher
         private const string Help =
             "N: tap element N (or press button N of a dialog)   N text: type text into element N\n" +
             "scan text: hold a code reading text up to the camera scanner shown\n" +
+            "sms text: an SMS reading text arrives   push title: body: a push message arrives\n" +
             "back: Back   sleep / resume: leave and return to the app   (empty line): show the screen again   quit";
 
         public static int Main(string[] args)
@@ -50,6 +51,18 @@ namespace Syriria.Launcher
                     else if (head == "scan" && space > 0)
                     {
                         screen.Scan(line.Substring(space + 1));
+                    }
+                    else if (head == "sms" && space > 0)
+                    {
+                        if (!screen.Sms(line.Substring(space + 1)))
+                        {
+                            Console.WriteLine("(no SMS Retriever of the app was listening)");
+                        }
+                    }
+                    else if (head == "push" && space > 0)
+                    {
+                        var parts = line.Substring(space + 1).Split(new[] { ':' }, 2);
+                        screen.Push(parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : "");
                     }
                     else if (line == "back")
                     {

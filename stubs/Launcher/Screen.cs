@@ -1,7 +1,7 @@
 // Stands in for the phone's screen and touch: reads the page shown (its title, labels, entries, buttons, list
 // rows, tappable tiles, tabs, menu items, pull-to-refresh, camera scanner and web page), numbers what can be used, and performs taps,
-// typing, scans, Back and the lifecycle on the main thread, then waits until the app has settled. Works over any Xamarin.Forms
-// application started through an activity; the launcher and the tests drive the app with it.
+// typing, scans, Back and the lifecycle on the main thread, lets an SMS or a push message arrive, then waits until the app has
+// settled. Works over any Xamarin.Forms application started through an activity; the launcher and the tests drive the app with it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -283,6 +283,21 @@ namespace Syriria.Launcher
                     ?? throw new InvalidOperationException("No camera scanner is shown.");
                 scanner.RaiseScanResult(new ZXing.Result(text, null, null, ZXing.BarcodeFormat.QR_CODE));
             });
+        }
+
+        /// <summary>An SMS reading <paramref name="text"/> arrives on the phone; false when no SMS Retriever of the app was listening.</summary>
+        public bool Sms(string text)
+        {
+            var taken = Android.Gms.Auth.Api.Phone.SmsRetriever.DeliverSms(text);
+            Settle();
+            return taken;
+        }
+
+        /// <summary>A push message with <paramref name="title"/> and <paramref name="body"/> arrives through Firebase, as the app's template sends it.</summary>
+        public void Push(string title, string body)
+        {
+            FirebaseMessagingService.DeliverMessage(new RemoteMessage(new Dictionary<string, string> { ["title"] = title, ["message"] = body })).Wait();
+            Settle();
         }
 
         private static ZXingScannerView FindScanner(Element element)

@@ -173,6 +173,20 @@ namespace Syriria.Tests
             screen.TapText("Back");
             Assert.IsType<HomeView>(screen.CurrentPage);
         }
+
+        [Fact]
+        public void A_push_message_is_notified_and_shown_over_the_page_in_view()
+        {
+            var screen = _session.Home();
+            var shown = Dialogs.Shown.Count;
+
+            screen.Push("Pickup", "Petugas sedang menuju lokasi Anda");
+
+            var notification = Android.App.NotificationManager.Active[0];
+            Assert.Equal("Pickup: Petugas sedang menuju lokasi Anda", notification.Title + ": " + notification.Text);
+            Assert.Equal(new[] { "Pickup: Petugas sedang menuju lokasi Anda" }, Dialogs.Shown.Skip(shown).Select(d => d.Title + ": " + d.Message));
+            Assert.IsType<HomeView>(screen.CurrentPage);
+        }
     }
 
     /// <summary>Core jobs each in a session of its own.</summary>

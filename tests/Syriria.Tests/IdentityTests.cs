@@ -96,6 +96,24 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void The_SMS_with_the_code_fills_and_submits_the_code_screen_and_a_forgotten_PIN_is_replaced()
+        {
+            using var app = new AppSession();
+            var screen = app.Screen;
+            screen.TapText("Sign In");
+            screen.TapText("Forgot PIN");
+            screen.TypeInto("Phone number", "081100000001");
+            screen.TapText("Next");
+            app.EnterPin("975310");
+            Assert.IsType<DeviceVerificationView>(screen.CurrentPage);
+
+            Assert.True(screen.Sms(app.Server.Store.SmsOutbox.Last().Message));
+
+            Assert.IsType<HomeView>(screen.CurrentPage);
+            Assert.True(app.Server.Store.Accounts.Single(a => a.Phone == "+6281100000001").CheckPin("975310"));
+        }
+
+        [Fact]
         public void Change_PIN_sends_a_wrong_old_PIN_back_to_the_form_and_then_changes_the_PIN()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");

@@ -1,8 +1,9 @@
 // Stands in for Android.App from Mono.Android: the application context, activities and their lifecycle,
-// services, pending intents and the notification manager. ActivityThread is the part of Android that launches
-// an activity on the main thread and passes on the lifecycle (home, back, return to the app).
+// services, pending intents, the notification manager and the manifest's components. ActivityThread is the part
+// of Android that launches an activity on the main thread and passes on the lifecycle (home, back, return to the app).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.OS;
 
@@ -222,6 +223,28 @@ namespace Android.App
 
     public class Service : Context
     {
+    }
+
+    /// <summary>The app's manifest: its components of a kind are the classes marked with that kind's attribute.</summary>
+    internal static class Manifest
+    {
+        public static IEnumerable<Type> Components(Type baseType, Type attributeType)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => !a.IsDynamic)
+                .SelectMany(a =>
+                {
+                    try
+                    {
+                        return a.GetTypes();
+                    }
+                    catch (System.Reflection.ReflectionTypeLoadException ex)
+                    {
+                        return ex.Types.Where(t => t != null).ToArray();
+                    }
+                })
+                .Where(t => baseType.IsAssignableFrom(t) && !t.IsAbstract && t != baseType && t.GetCustomAttributes(attributeType, false).Length > 0);
+        }
     }
 
     [Flags]

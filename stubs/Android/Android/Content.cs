@@ -1,5 +1,5 @@
-// Stands in for Android.Content (Context, Intent), Android.Content.PM (package info) and Android.Content.Res
-// (resources, assets) from Mono.Android.
+// Stands in for Android.Content (Context, Intent, broadcast receivers), Android.Content.PM (package info) and
+// Android.Content.Res (resources, assets) from Mono.Android.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -27,6 +27,30 @@ namespace Android.Content
         {
             return name == LayoutInflaterService ? new Android.Views.LayoutInflater(this) : null;
         }
+
+        /// <summary>Hands the intent to each receiver that the manifest registers for its action, on the main thread.</summary>
+        public void SendBroadcast(Intent intent)
+        {
+            foreach (var type in Android.App.Manifest.Components(typeof(BroadcastReceiver), typeof(BroadcastReceiverAttribute))
+                .Where(t => t.GetCustomAttributes(typeof(Android.App.IntentFilterAttribute), false).Cast<Android.App.IntentFilterAttribute>().Any(f => f.Actions.Contains(intent.Action))))
+            {
+                var receiver = (BroadcastReceiver)Activator.CreateInstance(type);
+                Android.OS.Looper.MainLooper.Post(() => receiver.OnReceive(Android.App.Application.Context, intent));
+            }
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public bool Enabled { get; set; }
+
+        public bool Exported { get; set; }
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
     }
 
     [Flags]
@@ -37,14 +61,21 @@ namespace Android.Content
 
     public class Intent : Java.Lang.Object
     {
-        private readonly Dictionary<string, string> _extras = new Dictionary<string, string>();
-
         public Intent(Context packageContext, Type type)
         {
             Component = type;
         }
 
+        public Intent(string action)
+        {
+            Action = action;
+        }
+
         public Type Component { get; }
+
+        public string Action { get; }
+
+        public Android.OS.Bundle Extras { get; } = new Android.OS.Bundle();
 
         public ActivityFlags Flags { get; private set; }
 
@@ -56,7 +87,13 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string value)
         {
-            _extras[name] = value;
+            Extras.Put(name, new Java.Lang.String(value));
+            return this;
+        }
+
+        internal Intent PutExtra(string name, Java.Lang.Object value)
+        {
+            Extras.Put(name, value);
             return this;
         }
     }

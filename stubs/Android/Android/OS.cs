@@ -1,4 +1,4 @@
-// Stands in for Android.OS from Mono.Android: Bundle, Build, and the main thread's Looper. The main
+// Stands in for Android.OS from Mono.Android: Bundle (values by key), Build, and the main thread's Looper. The main
 // looper is one thread that runs posted work in order, with a SynchronizationContext, as Android's UI thread does.
 using System;
 using System.Collections.Generic;
@@ -9,6 +9,13 @@ namespace Android.OS
 {
     public class Bundle : Java.Lang.Object
     {
+        private readonly Dictionary<string, Java.Lang.Object> _values = new Dictionary<string, Java.Lang.Object>();
+
+        public Java.Lang.Object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
+
+        public string GetString(string key) => Get(key)?.ToString();
+
+        internal void Put(string key, Java.Lang.Object value) => _values[key] = value;
     }
 
     public enum BuildVersionCodes

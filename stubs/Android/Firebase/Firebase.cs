@@ -76,7 +76,7 @@ namespace Firebase.Messaging
             {
                 try
                 {
-                    foreach (var type in ServiceTypes())
+                    foreach (var type in Android.App.Manifest.Components(typeof(FirebaseMessagingService), typeof(Android.App.ServiceAttribute)))
                     {
                         call((FirebaseMessagingService)Activator.CreateInstance(type));
                     }
@@ -90,25 +90,6 @@ namespace Firebase.Messaging
                     operation.Dispose();
                 }
             });
-        }
-
-        private static IEnumerable<Type> ServiceTypes()
-        {
-            return AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic)
-                .SelectMany(a =>
-                {
-                    try
-                    {
-                        return a.GetTypes();
-                    }
-                    catch (System.Reflection.ReflectionTypeLoadException ex)
-                    {
-                        return ex.Types.Where(t => t != null).ToArray();
-                    }
-                })
-                .Where(t => typeof(FirebaseMessagingService).IsAssignableFrom(t) && !t.IsAbstract && t != typeof(FirebaseMessagingService)
-                    && t.GetCustomAttributes(typeof(Android.App.ServiceAttribute), false).Length > 0);
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for Google Play services as bound for Xamarin.Android: Maps (GoogleMap, markers, camera), the SMS
-// Retriever client and the Java task API. The map keeps its camera and markers; a camera move settles at once
-// and is followed by CameraIdle on the main thread, as when the real map stops moving.
+// Retriever (with its status) and the Java task API. The map keeps its camera and markers; a camera move settles at
+// once and is followed by CameraIdle on the main thread, as when the real map stops moving.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -214,22 +214,76 @@ namespace Android.Gms.Tasks
     }
 }
 
+namespace Android.Gms.Common.Apis
+{
+    public class CommonStatusCodes : Java.Lang.Object
+    {
+        public const int Success = 0;
+    }
+
+    /// <summary>com.google.android.gms.common.api.Status as bound.</summary>
+    public class Statuses : Java.Lang.Object
+    {
+        public Statuses(int statusCode)
+        {
+            StatusCode = statusCode;
+        }
+
+        public int StatusCode { get; }
+    }
+}
+
 namespace Android.Gms.Auth.Api.Phone
 {
     /// <summary>
-    /// The SMS Retriever: starting it succeeds; messages are handed over by the broadcast that the app
-    /// registers for, which this stand-in does not send.
+    /// The SMS Retriever: a retriever started by StartSmsRetriever listens for five minutes for one SMS; the SMS
+    /// that arrives in that time is broadcast to the app (SMS_RETRIEVED, with the status and the message) and
+    /// ends the listening. Unlike the real one, it does not look for the app's hash in the message.
     /// </summary>
     public static class SmsRetriever
     {
         public const string SmsRetrievedAction = "com.google.android.gms.auth.api.phone.SMS_RETRIEVED";
         public const string ExtraSmsMessage = "com.google.android.gms.auth.api.phone.EXTRA_SMS_MESSAGE";
+        public const string ExtraStatus = "com.google.android.gms.auth.api.phone.EXTRA_STATUS";
+
+        private static readonly object Gate = new object();
+        private static DateTime _listeningUntil = DateTime.MinValue;
 
         public static SmsRetrieverClient GetClient(Context context) => new SmsRetrieverClient();
+
+        internal static void Listen()
+        {
+            lock (Gate)
+            {
+                _listeningUntil = DateTime.UtcNow.AddMinutes(5);
+            }
+        }
+
+        /// <summary>An SMS reading <paramref name="message"/> arrives on the phone; false when no retriever was listening.</summary>
+        public static bool DeliverSms(string message)
+        {
+            lock (Gate)
+            {
+                if (DateTime.UtcNow > _listeningUntil)
+                {
+                    return false;
+                }
+                _listeningUntil = DateTime.MinValue;
+            }
+            var intent = new Intent(SmsRetrievedAction)
+                .PutExtra(ExtraStatus, new Android.Gms.Common.Apis.Statuses(Android.Gms.Common.Apis.CommonStatusCodes.Success))
+                .PutExtra(ExtraSmsMessage, message);
+            Android.App.Application.Context.SendBroadcast(intent);
+            return true;
+        }
     }
 
     public class SmsRetrieverClient : Java.Lang.Object
     {
-        public Android.Gms.Tasks.Task StartSmsRetriever() => new Android.Gms.Tasks.Task();
+        public Android.Gms.Tasks.Task StartSmsRetriever()
+        {
+            SmsRetriever.Listen();
+            return new Android.Gms.Tasks.Task();
+        }
     }
 }
