@@ -62,6 +62,15 @@ namespace Syriria.Data
                         Location = "SelectBankingView"
                     }
                 },
+                new Menu()
+                {
+                    Name = "Tagihan",
+                    ImageUrl = "ic_pulsa.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "BillersView"
+                    }
+                },
             };
 
             // Same entries as the "tp" list; it differs only in the entry added further down.
@@ -102,6 +111,15 @@ namespace Syriria.Data
                     MenuData = new MenuData()
                     {
                         Location = "SelectBankingView"
+                    }
+                },
+                new Menu()
+                {
+                    Name = "Tagihan",
+                    ImageUrl = "ic_pulsa.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "BillersView"
                     }
                 },
             };
@@ -156,6 +174,15 @@ namespace Syriria.Data
                         Location = "NearbyMCPView"
                     }
                 },
+                new Menu()
+                {
+                    Name = "Tagihan",
+                    ImageUrl = "ic_pulsa.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "BillersView"
+                    }
+                },
             };
 
             // Has no selling entry, only buying.
@@ -187,6 +214,15 @@ namespace Syriria.Data
                     MenuData = new MenuData()
                     {
                         Location = "SelectBankingView"
+                    }
+                },
+                new Menu()
+                {
+                    Name = "Tagihan",
+                    ImageUrl = "ic_pulsa.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "BillersView"
                     }
                 },
             };
