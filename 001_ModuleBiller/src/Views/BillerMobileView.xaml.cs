@@ -15,13 +15,14 @@ namespace Module.Biller.Views
         {
             base.OnAppearing();
             // Removed before subscribing because this subscription is kept through OnDisappearing,
-            // so each return to the page would otherwise add a duplicate handler.
+            // so each return to the page would otherwise add a duplicate handler. A page already
+            // left has no BindingContext and ignores the number.
             MessagingCenter.Unsubscribe<ContactViewModel, string>(this, "SelectPhoneNumber");
 
             MessagingCenter.Subscribe<ContactViewModel, string>(this, "SelectPhoneNumber", (sender, arg) =>
             {
                 var phoneViewModel = (BillerMobileViewModel)BindingContext;
-                phoneViewModel.PhoneSelectedCommand.Execute(arg);
+                phoneViewModel?.PhoneSelectedCommand.Execute(arg);
             }, null);
 
             // Prepaid option taps are handled only while this page is visible.
