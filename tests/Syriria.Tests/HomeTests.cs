@@ -93,10 +93,10 @@ namespace Syriria.Tests
     public class RoleMenuTests
     {
         [Theory]
-        [InlineData("tp", "Top up|Jual|Posisi Lapak|Cash out|MounTPS")]
-        [InlineData("mcverified", "Top up|Jual|Posisi Lapak|Cash out|Pickup")]
-        [InlineData("mpverified", "Top up|Jual|Beli|Cash out|Posisi Pabrik|MounTPS")]
-        [InlineData("mcpverified", "Top up|Beli|Cash out|MounTPS")]
+        [InlineData("tp", "Top up|Jual|Posisi Lapak|Cash out|Tagihan|MounTPS")]
+        [InlineData("mcverified", "Top up|Jual|Posisi Lapak|Cash out|Tagihan|Pickup")]
+        [InlineData("mpverified", "Top up|Jual|Beli|Cash out|Posisi Pabrik|Tagihan|MounTPS")]
+        [InlineData("mcpverified", "Top up|Beli|Cash out|Tagihan|MounTPS")]
         public void Each_role_has_its_own_home_tiles(string role, string tiles)
         {
             var menus = AppMenuData.Fetch(new UserInfo { Roles = role }, 0);
