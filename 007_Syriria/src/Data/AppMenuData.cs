@@ -271,79 +271,32 @@ namespace Syriria.Data
 
             // The roles that sell ("Jual") can also have their waste picked up at a set date; the
             // catalogue's "data" is the price type each role sells at, as MaterialMenuView picks it.
-            listMenuTp.Add(new Menu()
+            foreach (var list in new[] { listMenuTp, listMenuMcVerified, listMenuMpVerified })
             {
-                Name = "Schedule Pickup",
-                ImageUrl = "ic_schedule_pickup.png",
-                MenuData = new MenuData()
+                list.Add(new Menu()
                 {
-                    Location = "SchedulePickupView"
-                }
-            });
+                    Name = "Schedule Pickup",
+                    ImageUrl = "ic_schedule_pickup.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "SchedulePickupView"
+                    }
+                });
+            }
 
-            listMenuMcVerified.Add(new Menu()
+            foreach (var (list, priceType) in new[] { (listMenuTp, "mpprice"), (listMenuMcVerified, "tpprice"), (listMenuMpVerified, "mcpprice"), (listMenuMcpVerified, "mcpprice") })
             {
-                Name = "Schedule Pickup",
-                ImageUrl = "ic_schedule_pickup.png",
-                MenuData = new MenuData()
+                list.Add(new Menu()
                 {
-                    Location = "SchedulePickupView"
-                }
-            });
-
-            listMenuMpVerified.Add(new Menu()
-            {
-                Name = "Schedule Pickup",
-                ImageUrl = "ic_schedule_pickup.png",
-                MenuData = new MenuData()
-                {
-                    Location = "SchedulePickupView"
-                }
-            });
-
-            listMenuTp.Add(new Menu()
-            {
-                Name = "Katalog",
-                ImageUrl = "ic_buy_materials.png",
-                MenuData = new MenuData()
-                {
-                    Location = "MaterialItemListView",
-                    Data = "mpprice"
-                }
-            });
-
-            listMenuMcVerified.Add(new Menu()
-            {
-                Name = "Katalog",
-                ImageUrl = "ic_buy_materials.png",
-                MenuData = new MenuData()
-                {
-                    Location = "MaterialItemListView",
-                    Data = "tpprice"
-                }
-            });
-
-            listMenuMpVerified.Add(new Menu()
-            {
-                Name = "Katalog",
-                ImageUrl = "ic_buy_materials.png",
-                MenuData = new MenuData()
-                {
-                    Location = "MaterialItemListView",
-                    Data = "mcpprice"
-                }
-            });
-
-            listMenuMcpVerified.Add(new Menu()
-            {
-                Name = "Katalog",
-                ImageUrl = "ic_buy_materials.png",
-                MenuData = new MenuData()
-                {
-                    Location = "MaterialItemListView",
-                    Data = "mcpprice"
-                }
-            });
+                    Name = "Katalog",
+                    ImageUrl = "ic_buy_materials.png",
+                    MenuData = new MenuData()
+                    {
+                        Location = "MaterialItemListView",
+                        Data = priceType
+                    }
+                });
+            }
 
             // The keys must match the tab names chosen in HomeViewModel.InitializeMenu, or its
             // indexer throws KeyNotFoundException.
