@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -15,6 +16,7 @@ namespace Syriria.Tests
     public sealed class AppSession : IDisposable
     {
         private readonly string _dataDir;
+        private bool _serverStopped;
 
         public RunningServer Server { get; }
         public Screen Screen { get; private set; }
@@ -57,11 +59,29 @@ namespace Syriria.Tests
             return Regex.Match(message, "\\d{4,6}").Value;
         }
 
+        /// <summary>The network goes down: the server stops, so every later request fails to connect.</summary>
+        public void NetworkDown()
+        {
+            Server.StopAsync().GetAwaiter().GetResult();
+            _serverStopped = true;
+        }
+
+        /// <summary>The phone runs in <paramref name="name"/> (id-ID writes 1,5 for 1.5) until the result is disposed.</summary>
+        public static IDisposable Culture(string name)
+        {
+            var before = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo(name);
+            return new Restore(() => CultureInfo.DefaultThreadCurrentCulture = before);
+        }
+
         public void Dispose()
         {
             Environment.SetEnvironmentVariable("SYRIRIA_DATA_DIR", null);
             Environment.SetEnvironmentVariable("SYRIRIA_BASE_ENDPOINT", null);
-            Server.StopAsync().GetAwaiter().GetResult();
+            if (!_serverStopped)
+            {
+                Server.StopAsync().GetAwaiter().GetResult();
+            }
             try
             {
                 Directory.Delete(_dataDir, true);
@@ -69,6 +89,18 @@ namespace Syriria.Tests
             catch (IOException)
             {
             }
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action _undo;
+
+            public Restore(Action undo)
+            {
+                _undo = undo;
+            }
+
+            public void Dispose() => _undo();
         }
     }
 }
