@@ -47,7 +47,6 @@ public static class MiscEndpoints
     {
         lat = lng = 0;
         var parts = (latlng ?? "").Split(',');
-        if (parts.Length == 4) parts = new[] { parts[0] + "." + parts[1], parts[2] + "." + parts[3] };
         return parts.Length == 2
             && double.TryParse(parts[0].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out lat)
             && double.TryParse(parts[1].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out lng);

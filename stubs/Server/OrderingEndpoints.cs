@@ -39,7 +39,7 @@ public static class OrderingEndpoints
     }
 
     private static double ParseDouble(string s) =>
-        double.TryParse((s ?? "").Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
+        double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d : 0;
 
     /// <summary>Pays the seller (amount plus CSR), closes the order and tells both sides.</summary>
     public static void CompleteDirectOrder(Store store, Notifier notifier, Order order, Account payer, string method, Transaction payerTrx)
@@ -84,7 +84,6 @@ public static class OrderingEndpoints
     private static (double Lat, double Lng)? ParseGeocoding(string geocoding)
     {
         var parts = (geocoding ?? "").Split(',');
-        if (parts.Length == 4) parts = new[] { parts[0] + "." + parts[1], parts[2] + "." + parts[3] };
         if (parts.Length != 2) return null;
         return (ParseDouble(parts[0]), ParseDouble(parts[1]));
     }
