@@ -17,6 +17,7 @@ using Prism.Ioc;
 using Prism.Navigation;
 using Syriria.Droid.Activities;
 using Syriria.Launcher;
+using Syriria.ViewModels;
 using Syriria.Views;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -235,6 +236,17 @@ namespace Syriria.Tests
             screen.TapText("Add Location");
             Assert.IsType<UpgradePartnerAccountView>(screen.CurrentPage);
             Assert.True(screen.Shows("Mampang Prapatan"), screen.Render());
+        }
+
+        [Fact]
+        public void With_the_network_down_the_session_check_gives_up_and_the_refresh_ends()
+        {
+            using var app = new AppSession().SignIn("081100000005", "555555");
+            app.NetworkDown();
+
+            app.Screen.TapText("pull to refresh");
+
+            Assert.False(((HomeViewModel)app.Screen.CurrentPage.BindingContext).IsRefreshing);
         }
 
         [Fact]

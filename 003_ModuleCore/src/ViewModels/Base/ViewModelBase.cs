@@ -69,9 +69,10 @@ namespace Module.Core.ViewModels.Base
 
         /// <summary>
         /// Re-reads user info with the stored access token. A name or first-role mismatch forces
-        /// PIN re-entry. Otherwise the fresh info replaces the stored auth data.
+        /// PIN re-entry. Otherwise the fresh info replaces the stored auth data. A failed read is
+        /// tried once more after the token check, then only reported.
         /// </summary>
-        public async Task CheckAuthentication()
+        public async Task CheckAuthentication(bool retry = true)
         {
             try
             {
@@ -120,7 +121,8 @@ namespace Module.Core.ViewModels.Base
                     }
                     else
                     {
-                        await CheckAuthentication();
+                        if (retry)
+                            await CheckAuthentication(false);
                         Crashes.TrackError(ex);
                     }
                 }
