@@ -210,18 +210,24 @@ namespace Syriria.Tests
             Assert.IsType<HomeView>(screen.CurrentPage);
         }
 
-        [Fact]
-        public void A_location_is_picked_by_moving_the_map_or_by_searching_and_goes_back_to_the_form()
+        /// <summary>Signs in a tp user and opens the map that picks an operation area for the partner upgrade.</summary>
+        private static Screen OpenSelectLocation(AppSession app)
         {
-            using var app = new AppSession().SignIn("081100000005", "555555");
-            var screen = app.Screen;
+            var screen = app.SignIn("081100000005", "555555").Screen;
             screen.TapText("Account");
             screen.TapText("Tingkatkan Akun sebagai Mitra");
             screen.TapText("Pengepul");
             screen.TapText("Lanjut");
-
             screen.TapText("Tambah Operasi Area");
             Assert.IsType<SelectLocationView>(screen.CurrentPage);
+            return screen;
+        }
+
+        [Fact]
+        public void A_location_is_picked_by_moving_the_map_or_by_searching_and_goes_back_to_the_form()
+        {
+            using var app = new AppSession();
+            var screen = OpenSelectLocation(app);
             Assert.True(screen.Shows("Menteng"), screen.Render());
 
             screen.Type(screen.Elements.Single(e => e.Kind == "map").Number, "-6.1760,106.8260");
@@ -236,6 +242,25 @@ namespace Syriria.Tests
             screen.TapText("Add Location");
             Assert.IsType<UpgradePartnerAccountView>(screen.CurrentPage);
             Assert.True(screen.Shows("Mampang Prapatan"), screen.Render());
+        }
+
+        [Fact]
+        public void The_search_shows_recent_places_when_nothing_is_found_and_the_app_stays_open_with_the_network_down()
+        {
+            using var app = new AppSession();
+            var screen = OpenSelectLocation(app);
+            screen.TapText("Search Location");
+
+            screen.TypeInto("Search Location", "Atlantis");
+            Assert.True(screen.Shows("Recent"), screen.Render());
+
+            screen.TypeInto("Search Location", "Kemang");
+            app.NetworkDown();
+            screen.TypeInto("Search Location", "Kemang Raya");
+            screen.TapText("Kemang, Jl. Kemang Raya");
+
+            Assert.Empty(screen.Errors);
+            Assert.IsType<SearchLocationView>(screen.CurrentPage);
         }
 
         [Fact]

@@ -32,6 +32,7 @@ namespace Module.Core.ViewModels.Maps
         private ObservableCollection<GooglePlaceAutoCompletePrediction> _place;
         private GooglePlaceAutoCompletePrediction _placeSelected;
         private ObservableCollection<GooglePlaceAutoCompletePrediction> _recentPlace;
+        private bool _showRecentPlaces;
 
         public SearchLocationViewModel(IGoogleMapsApiService googleMapsApiService, INavigationService navigationService, ILocationService locationService, ISettingsService settingsService, IDialogService dialogService, IUserService userService) : base(navigationService, dialogService, userService, settingsService)
         {
@@ -40,7 +41,15 @@ namespace Module.Core.ViewModels.Maps
         }
 
         #region Public Properties
-        public bool ShowRecentPlaces { get; set; }
+        public bool ShowRecentPlaces
+        {
+            get => _showRecentPlaces;
+            set
+            {
+                _showRecentPlaces = value;
+                RaisePropertyChanged(() => ShowRecentPlaces);
+            }
+        }
 
         public GooglePlaceAutoCompletePrediction PlaceSelected
         {
@@ -80,7 +89,14 @@ namespace Module.Core.ViewModels.Maps
         {
             get => new Command<string>(async param =>
             {
-                await GetPlacesByName(param);
+                try
+                {
+                    await GetPlacesByName(param);
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                }
             });
         }
 
@@ -88,7 +104,14 @@ namespace Module.Core.ViewModels.Maps
         {
             get => new Command<GooglePlaceAutoCompletePrediction>(async param =>
             {
-                await GetPlacesDetail(param); 
+                try
+                {
+                    await GetPlacesDetail(param); 
+                }
+                catch (Exception ex)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                }
             });
         }
 
