@@ -245,6 +245,23 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void In_Indonesian_number_formats_the_moved_map_finds_its_address_and_the_search_lists_the_nearest_place_first()
+        {
+            using var app = new AppSession();
+            var screen = OpenSelectLocation(app);
+
+            using (AppSession.Culture("id-ID"))
+            {
+                screen.Type(screen.Elements.Single(e => e.Kind == "map").Number, "-6.1760,106.8260");
+                Assert.True(screen.Shows("Jl. Medan Merdeka Barat, Gambir"), screen.Render());
+
+                screen.TapText("Search Location");
+                screen.TypeInto("Search Location", "Jl.");
+                Assert.StartsWith("Bundaran HI", screen.Elements.First(e => e.Kind == "row").Text);
+            }
+        }
+
+        [Fact]
         public void The_search_shows_recent_places_when_nothing_is_found_and_the_app_stays_open_with_the_network_down()
         {
             using var app = new AppSession();

@@ -8,6 +8,7 @@ using Module.Core.ViewModels.Base;
 using Prism.Navigation;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -159,7 +160,7 @@ namespace Module.Core.ViewModels.Maps
         #region Method Command
         public async Task GetPlacesByName(string placeText)
         {
-            var result = await _googleMapsApiService.GetPlaces(placeText, currentLocation.Item1.ToString(), currentLocation.Item2.ToString());
+            var result = await _googleMapsApiService.GetPlaces(placeText, currentLocation.Item1.ToString(CultureInfo.InvariantCulture), currentLocation.Item2.ToString(CultureInfo.InvariantCulture));
 
             var places = result.AutoCompletePlaces;
 

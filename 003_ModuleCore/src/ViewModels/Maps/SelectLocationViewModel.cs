@@ -10,6 +10,7 @@ using Module.Core.Services.User;
 using Module.Core.ViewModels.Base;
 using Prism.Navigation;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -218,7 +219,7 @@ namespace Module.Core.ViewModels.Maps
         {
             try
             {                
-                var place = await _googleMapsApiService.GetReverseGeocoding(position.Latitude.ToString(), position.Longitude.ToString(), SettingsService.GoogleMapsKey);
+                var place = await _googleMapsApiService.GetReverseGeocoding(position.Latitude.ToString(CultureInfo.InvariantCulture), position.Longitude.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
 
                 if (place != null)
                 {
