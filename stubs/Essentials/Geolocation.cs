@@ -1,5 +1,6 @@
 // Stands in for Xamarin.Essentials' Geolocation: there is no GPS, so the position is the one given by the setting
-// SYRIRIA_GPS ("lat,lng", invariant culture), or a point in Jakarta when it is not set.
+// SYRIRIA_GPS ("lat,lng", invariant culture), or a point in Jakarta when it is not set; "off" stands for location
+// services turned off, and a position asked for then throws FeatureNotEnabledException as Essentials does.
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -38,6 +39,14 @@ namespace Xamarin.Essentials
         public TimeSpan Timeout { get; set; }
     }
 
+    public class FeatureNotEnabledException : InvalidOperationException
+    {
+        public FeatureNotEnabledException(string message)
+            : base(message)
+        {
+        }
+    }
+
     public static class Geolocation
     {
         const string DefaultPosition = "-6.2,106.816666";
@@ -57,6 +66,9 @@ namespace Xamarin.Essentials
             var setting = Environment.GetEnvironmentVariable("SYRIRIA_GPS");
             if (string.IsNullOrWhiteSpace(setting))
                 setting = DefaultPosition;
+
+            if (setting.Trim() == "off")
+                throw new FeatureNotEnabledException("Location services are not enabled on device.");
 
             var parts = setting.Split(',');
             if (parts.Length != 2)

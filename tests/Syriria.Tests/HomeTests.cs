@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Module.Core.Models.User;
+using Module.Core.Services.Settings;
 using Module.Identity.Views;
 using Module.Ordering.Views.Payment;
 using Syriria.Droid.Activities;
@@ -108,6 +109,39 @@ namespace Syriria.Tests
 
             Assert.IsType<HomeView>(screen.CurrentPage);
             Assert.True(screen.Shows("{MounTPS}"), screen.Render());
+        }
+    }
+
+    /// <summary>Home jobs each in a session of its own.</summary>
+    [Collection("App")]
+    public class HomeWalletTests
+    {
+        [Fact]
+        public void Pull_to_refresh_loads_the_wallet_in_Indonesian_number_formats_and_from_the_stored_city_with_the_GPS_off()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var screen = app.Screen;
+            var store = app.Server.Store;
+
+            lock (store.Gate) store.WalletOf("u-0001", "syriria").Balance = 610000;
+            using (AppSession.Culture("id-ID"))
+            {
+                screen.TapText("pull to refresh");
+            }
+            Assert.True(screen.Shows("Rp610.000"), screen.Render());
+
+            lock (store.Gate) store.WalletOf("u-0001", "syriria").Balance = 620000;
+            new SettingsService().LastKnownCity = "Daerah Khusus Ibukota Jakarta";
+            Environment.SetEnvironmentVariable("SYRIRIA_GPS", "off");
+            try
+            {
+                screen.TapText("pull to refresh");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SYRIRIA_GPS", null);
+            }
+            Assert.True(screen.Shows("Rp620.000"), screen.Render());
         }
     }
 

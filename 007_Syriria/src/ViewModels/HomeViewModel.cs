@@ -23,6 +23,7 @@ using Prism.Events;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -283,14 +284,12 @@ namespace Syriria.ViewModels
         {
             try
             {
-                // GPS is read even when a cached city exists, so location must be available for
-                // this step to succeed at all.
-                var locationGps = await _locationService.GetGpsLocation();
-                // A cached city skips the reverse-geocoding request and uses the stored name as
-                // the region.
+                // A cached city skips the GPS read and the reverse-geocoding request and uses the
+                // stored name as the region.
                 if (string.IsNullOrEmpty(SettingsService.LastKnownCity))
                 {
-                    _geocoding = await _googleMapsApiService.GetReverseGeocoding(locationGps.latitude.ToString(), locationGps.longitude.ToString(), SettingsService.GoogleMapsKey);
+                    var locationGps = await _locationService.GetGpsLocation();
+                    _geocoding = await _googleMapsApiService.GetReverseGeocoding(locationGps.latitude.ToString(CultureInfo.InvariantCulture), locationGps.longitude.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
                 }
                 else
                 {
