@@ -10,6 +10,7 @@ using Module.Core.Models.User;
 using Module.Core.Services.Settings;
 using Module.Core.Services.User;
 using Module.Core.ViewModels;
+using Module.Core.ViewModels.Base;
 using Module.Core.Views;
 using Module.Core.Views.Maps;
 using Module.Identity.Views;
@@ -208,6 +209,19 @@ namespace Syriria.Tests
             Assert.EndsWith("pins: " + pins, screen.Elements.Single(e => e.Kind == "map").Text);
             screen.TapText("Back");
             Assert.IsType<HomeView>(screen.CurrentPage);
+        }
+
+        [Theory]
+        [InlineData("081100000001", "111111", "Posisi Lapak")]
+        [InlineData("081100000002", "222222", "Posisi Pabrik")]
+        public void The_nearby_map_stops_loading_when_the_network_is_down(string phone, string pin, string tile)
+        {
+            using var app = new AppSession().SignIn(phone, pin);
+            app.NetworkDown();
+
+            app.Screen.TapText(tile);
+
+            Assert.False(((ViewModelBase)app.Screen.CurrentPage.BindingContext).IsBusy);
         }
 
         /// <summary>Signs in a tp user and opens the map that picks an operation area for the partner upgrade.</summary>

@@ -97,10 +97,12 @@ namespace Module.Core.ViewModels.Maps
             {
                 // An authentication failure from the service goes to the base CheckAuthentication.
                 // Any other error is reported to App Center.
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                         Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
