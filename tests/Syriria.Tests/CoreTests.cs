@@ -22,6 +22,7 @@ using Syriria.ViewModels;
 using Syriria.Views;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using ZXing.Net.Mobile.Forms;
 
 namespace Syriria.Tests
 {
@@ -174,6 +175,25 @@ namespace Syriria.Tests
             Assert.False(screen.Shows("Edit"), screen.Render());
             screen.TapText("Back");
             Assert.IsType<HomeView>(screen.CurrentPage);
+        }
+
+        [Fact]
+        public void A_code_held_before_the_camera_is_handled_once()
+        {
+            var screen = _session.Home();
+            screen.TapText("Scan QR");
+            var shown = Dialogs.Shown.Count;
+            var code = new ZXing.Result("https://example.com", null, null, ZXing.BarcodeFormat.QR_CODE);
+
+            Looper.MainLooper.Invoke(() =>
+            {
+                var scanner = ((Xamarin.Forms.StackLayout)((Xamarin.Forms.ContentPage)screen.CurrentPage).Content).Children.OfType<ZXingScannerView>().Single();
+                scanner.RaiseScanResult(code);
+                scanner.RaiseScanResult(code);
+            });
+            screen.WaitIdle();
+
+            Assert.Equal(new[] { "Selain QR Syriria, App ini belum supported." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
         }
 
         [Fact]

@@ -126,8 +126,8 @@ namespace Module.Core.ViewModels
 
         public void Scan(ZXing.Result result)
         {
-            // BeginInvokeOnMainThread only queues the work below. The two flags are therefore set
-            // back to true before the barcode has been processed.
+            // BeginInvokeOnMainThread only queues the work below. The two flags are set back to
+            // true at its end, once the barcode has been processed.
             IsAnalyzing = false;
             IsScanning = false;
 
@@ -153,10 +153,10 @@ namespace Module.Core.ViewModels
                             Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
                     }
                 }
-            });
 
-            IsAnalyzing = true;
-            IsScanning = true;
+                IsAnalyzing = true;
+                IsScanning = true;
+            });
         }
 
         private async Task ProcessData(QRData data)
