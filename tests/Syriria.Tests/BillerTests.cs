@@ -174,16 +174,27 @@ namespace Syriria.Tests
         public void Telkom_and_BPJS_bills_are_looked_up_and_paid_and_BPJS_takes_only_16_digits()
         {
             using var app = OpenBill("081100000001", "111111", "Telkom");
+            var s = app.Screen;
+            // A bill looked up drops out when the next check fails, so it is not paid under another number.
+            s.TypeInto("No Customer", "0215550001");
+            s.TapText("Cek");
+            s.TypeInto("No Customer", "");
+            s.TapText("Cek");
+            s.TapText("Bayar");
+            Assert.IsType<BillerTelkomView>(s.CurrentPage);
             CheckAndPay(app, "0215550001", "387,500", "111111");
             AssertPaid(app);
 
-            var s = app.Screen;
             s.TapText("Tagihan");
             s.TapText("BPJS");
+            s.TypeInto("No Customer", "8888801234567890");
+            s.TapText("Cek");
             s.TypeInto("No Customer", "888880123456789");
             s.TapText("Cek");
             Assert.True(s.Shows("Invalid No Customer"), s.Render());
             Assert.False(s.Shows("Nama:"), s.Render());
+            s.TapText("Bayar");
+            Assert.IsType<BillerBPJSView>(s.CurrentPage);
 
             s.TapText("02");
             Assert.True(s.Shows("Jumlah Bulan: 02"), s.Render());

@@ -146,6 +146,8 @@ namespace Module.Biller.ViewModels
         {
             // GetPostpaid catches its own exceptions, so IsBusy is reset after the lookup.
             IsBusy = true;
+            // A new check drops the earlier bill, so a failed one leaves nothing to pay.
+            PostpaidModel = null;
             IsValid = await Validate();
 
             if (IsValid)

@@ -131,6 +131,8 @@ namespace Module.Biller.ViewModels
         async Task CheckServer()
         {
             IsBusy = true;
+            // A new check drops the earlier bill, so a failed one leaves nothing to pay.
+            PostpaidModel = null;
             IsValid = ValidateCustomerNo();
 
             if (IsValid)
