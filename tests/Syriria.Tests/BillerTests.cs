@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Module.Biller.ViewModels;
 using Module.Biller.Views;
 using Module.Core.Views;
 using Module.Wallet.Views.Transactions;
@@ -155,6 +156,14 @@ namespace Syriria.Tests
             CheckAndPay(app, "532110000002", "247,500", "111111");
             AssertPaid(app);
             Assert.Equal(500000 - 52500 - 247500, Balance(app, "u-0001"));
+
+            // With the network down, the token asked for again ends in an alert, not a busy page.
+            s.TapText("History");
+            s.TapText("Rp 52,500");
+            app.NetworkDown();
+            s.TapText("Lihat Token Listrik");
+            Assert.False(((BillerPrepaidElectricityPaidViewModel)s.CurrentPage.BindingContext).IsBusy);
+            Assert.Equal("Please check your internet connection.", LastAlert());
         }
 
         [Fact]

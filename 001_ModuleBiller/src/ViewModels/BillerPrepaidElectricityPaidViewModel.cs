@@ -85,12 +85,15 @@ namespace Module.Biller.ViewModels
             catch (ServiceAuthenticationException)
             {
                 // An authentication failure goes to CheckAuthentication instead of an alert.
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
-                // Other failures are only reported to App Center; the user sees no message.
+                // Other failures are reported to App Center and told to the user.
+                IsBusy = false;
                 Crashes.TrackError(ex);
+                await DialogService.ShowAlertAsync("Please check your internet connection.", "Error", "Ok");
             }
         }
 
