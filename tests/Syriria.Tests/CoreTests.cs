@@ -187,6 +187,26 @@ namespace Syriria.Tests
             Assert.Equal(new[] { "Pickup: Petugas sedang menuju lokasi Anda" }, Dialogs.Shown.Skip(shown).Select(d => d.Title + ": " + d.Message));
             Assert.IsType<HomeView>(screen.CurrentPage);
         }
+
+        [Fact]
+        public void A_push_message_that_starts_the_process_before_the_app_exists_is_only_notified()
+        {
+            var screen = _session.Home();
+            var errors = screen.Errors.Count;
+            var app = Xamarin.Forms.Application.Current;
+            Xamarin.Forms.Application.Current = null;
+            try
+            {
+                screen.Push("Pickup", "Sampah Anda sudah diangkut");
+            }
+            finally
+            {
+                Xamarin.Forms.Application.Current = app;
+            }
+
+            Assert.Equal("Sampah Anda sudah diangkut", Android.App.NotificationManager.Active[0].Text);
+            Assert.Equal(errors, screen.Errors.Count);
+        }
     }
 
     /// <summary>Core jobs each in a session of its own.</summary>

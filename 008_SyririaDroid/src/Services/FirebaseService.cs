@@ -87,9 +87,9 @@ namespace Syriria.Droid.Services
 
 		private void SendMessageToMainPage(string title, string body)
 		{
-			// Messages and tokens reach the UI only when the main page is a CustomNavigationView.
-			// Otherwise they are dropped.
-			if (Xamarin.Forms.Application.Current.MainPage is CustomNavigationView customShell)
+			// Messages and tokens reach the UI only when an app runs and its main page is a
+			// CustomNavigationView. Otherwise they are dropped.
+			if (Xamarin.Forms.Application.Current?.MainPage is CustomNavigationView customShell)
 			{
 				customShell.AddMessage(title, body);
 			}
@@ -97,7 +97,7 @@ namespace Syriria.Droid.Services
 
 		private void SendRegistrationToServer(string token)
 		{
-			if (Xamarin.Forms.Application.Current.MainPage is CustomNavigationView customShell)
+			if (Xamarin.Forms.Application.Current?.MainPage is CustomNavigationView customShell)
 			{
 				customShell.UpdateDeviceToken(token);
 			}
