@@ -97,17 +97,32 @@ namespace Syriria.Droid.Services
 				throw new Exception("Error parsing content from the Play Store. Url=" + url + ".", ex);
 			}
 
-			// Dots are stripped and the digits compared as one integer, so "1.2.3" becomes 123 and
-			// "1.2.10" becomes 1210.
-			var publishVersionInt = int.Parse(version.Replace(".", ""));
-			var appVersionInt = int.Parse(appName.Replace(".", ""));
+			// With no version found on the store page there is nothing newer to report.
+			if (string.IsNullOrEmpty(version))
+			{
+				return true;
+			}
 
-			if (appVersionInt >= publishVersionInt)
+			var publishVersion = ToVersion(version);
+			var appVersion = ToVersion(appName);
+
+			if (appVersion >= publishVersion)
 			{
 				return true;
 			}
 
 			return false;
+		}
+
+		/// <summary>
+		/// The leading dot-separated numbers of a version name, compared number by number, a missing
+		/// one counting as 0: "1.2" reads as 1.2.0.0, "1.2.10" is newer than "1.2.9", and
+		/// "1.2.3-beta" reads as 1.2.3.0.
+		/// </summary>
+		private static Version ToVersion(string name)
+		{
+			var numbers = (Regex.Match(name, @"^\d+(\.\d+){0,3}").Value + ".0.0.0").Split('.');
+			return new Version(int.Parse(numbers[0]), int.Parse(numbers[1]), int.Parse(numbers[2]), int.Parse(numbers[3]));
 		}
 
 		public async Task OpenStore()
