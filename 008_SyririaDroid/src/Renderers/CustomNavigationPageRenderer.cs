@@ -33,7 +33,8 @@ namespace Syriria.Droid.Renderers
             if (toolbar != null)
             {
                 // The title TextView is added to the toolbar later, so it is styled when it shows
-                // up.
+                // up. Layout runs again and again, so a waiting subscription is not doubled.
+                toolbar.ChildViewAdded -= ToolbarChildViewAdded;
                 toolbar.ChildViewAdded += ToolbarChildViewAdded;
             }
         }

@@ -81,6 +81,10 @@ namespace Syriria.Droid.Renderers
                     // Navigated for each page.
                     var eventArg = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, url);
                     _renderer.ElementController.SendNavigating(eventArg);
+                    if (eventArg.Cancel)
+                    {
+                        view.StopLoading();
+                    }
 
                 }
                 catch (Exception ex)

@@ -29,12 +29,14 @@ namespace Syriria.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            if (e.OldElement == null)
+            if (e.NewElement == null)
             {
-                // The cast throws unless the element is a LetterSpacingLabel. It is captured only
-                // when there was no previous element.
-                LetterSpacingLabel = (LetterSpacingLabel)Element;
+                return;
             }
+
+            // The cast throws unless the element is a LetterSpacingLabel. It is captured for each
+            // new element, as a recycled renderer gets another label.
+            LetterSpacingLabel = (LetterSpacingLabel)Element;
 
             // Spacing is set only here, so later LetterSpacing changes are not reapplied. Android
             // reads the value in ems.
