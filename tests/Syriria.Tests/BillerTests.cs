@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Module.Biller.ViewModels;
 using Module.Biller.Views;
 using Module.Core.Views;
 using Module.Wallet.Views.Transactions;
@@ -155,6 +156,14 @@ namespace Syriria.Tests
             CheckAndPay(app, "532110000002", "247,500", "111111");
             AssertPaid(app);
             Assert.Equal(500000 - 52500 - 247500, Balance(app, "u-0001"));
+
+            // With the network down, the token asked for again ends in an alert, not a busy page.
+            s.TapText("History");
+            s.TapText("Rp 52,500");
+            app.NetworkDown();
+            s.TapText("Lihat Token Listrik");
+            Assert.False(((BillerPrepaidElectricityPaidViewModel)s.CurrentPage.BindingContext).IsBusy);
+            Assert.Equal("Please check your internet connection.", LastAlert());
         }
 
         [Fact]
@@ -174,16 +183,27 @@ namespace Syriria.Tests
         public void Telkom_and_BPJS_bills_are_looked_up_and_paid_and_BPJS_takes_only_16_digits()
         {
             using var app = OpenBill("081100000001", "111111", "Telkom");
+            var s = app.Screen;
+            // A bill looked up drops out when the next check fails, so it is not paid under another number.
+            s.TypeInto("No Customer", "0215550001");
+            s.TapText("Cek");
+            s.TypeInto("No Customer", "");
+            s.TapText("Cek");
+            s.TapText("Bayar");
+            Assert.IsType<BillerTelkomView>(s.CurrentPage);
             CheckAndPay(app, "0215550001", "387,500", "111111");
             AssertPaid(app);
 
-            var s = app.Screen;
             s.TapText("Tagihan");
             s.TapText("BPJS");
+            s.TypeInto("No Customer", "8888801234567890");
+            s.TapText("Cek");
             s.TypeInto("No Customer", "888880123456789");
             s.TapText("Cek");
             Assert.True(s.Shows("Invalid No Customer"), s.Render());
             Assert.False(s.Shows("Nama:"), s.Render());
+            s.TapText("Bayar");
+            Assert.IsType<BillerBPJSView>(s.CurrentPage);
 
             s.TapText("02");
             Assert.True(s.Shows("Jumlah Bulan: 02"), s.Render());
