@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Module.Core.Views;
+using Module.Wallet.ViewModels.Dorvenor;
 using Module.Wallet.Views;
 using Module.Wallet.Views.Banking;
 using Module.Wallet.Views.Dorvenor;
@@ -127,6 +128,12 @@ namespace Syriria.Tests
             {
                 Assert.False(app.Server.Store.WalletOf("u-0005", "bankdki").IsLinked);
             }
+
+            app.NetworkDown();
+            FillDorvenorForm(s, "123456", "123456");
+            Assert.Equal("Something Goes Wrong, Please Try Again.", LastAlert());
+            Assert.False(((RegisterBankDKIViewModel)s.CurrentPage.BindingContext).IsBusy);
+            Assert.Empty(s.Errors);
         }
 
         [Fact]

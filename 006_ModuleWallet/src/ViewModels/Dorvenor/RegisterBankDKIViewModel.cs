@@ -197,35 +197,43 @@ namespace Module.Wallet.ViewModels.Dorvenor
                     Phone = _userInfo.PhoneNumber,
                     ActionType = ActionType.ChangePin
                 };
-                // Exceptions are not caught here, so a failure in this call leaves IsBusy set to
-                // true.
-                var (validationMessage, otpData) = await _identityService.VerifyDevice(verifyDeviceModel);
-                if (validationMessage != null)
+                // A failed OTP request is logged and told to the user, and IsBusy is still
+                // cleared below.
+                try
                 {
-                    await DialogService.ShowAlertAsync(validationMessage.Message, "Error", "OK");
-                }
-                else
-                {
-                    // The Hash and Sid from this OTP request must travel with the code, or the
-                    // activation cannot be matched to the SMS.
-                    _viewmodel.Hash = otpData.Hash;
-                    _viewmodel.Sid = otpData.Sid;
-                    var model = new DeviceVerificationModel
+                    var (validationMessage, otpData) = await _identityService.VerifyDevice(verifyDeviceModel);
+                    if (validationMessage != null)
                     {
-                        Description = "Enter the code we sent via SMS to your registered phone number",
-                        NextAction = async (string code) =>
+                        await DialogService.ShowAlertAsync(validationMessage.Message, "Error", "OK");
+                    }
+                    else
+                    {
+                        // The Hash and Sid from this OTP request must travel with the code, or the
+                        // activation cannot be matched to the SMS.
+                        _viewmodel.Hash = otpData.Hash;
+                        _viewmodel.Sid = otpData.Sid;
+                        var model = new DeviceVerificationModel
                         {
-                            await OTPSubmitAction(code);
-                        },
-                        ResendAction = async () =>
-                        {
-                            return await OTPResendAction();
-                        },
-                        MaxLength = 4
-                    };
-                    var navigationParameter = new NavigationParameters();
-                    navigationParameter.Add("data", model);
-                    await NavigationService.NavigateAsync("DeviceVerificationView", navigationParameter);
+                            Description = "Enter the code we sent via SMS to your registered phone number",
+                            NextAction = async (string code) =>
+                            {
+                                await OTPSubmitAction(code);
+                            },
+                            ResendAction = async () =>
+                            {
+                                return await OTPResendAction();
+                            },
+                            MaxLength = 4
+                        };
+                        var navigationParameter = new NavigationParameters();
+                        navigationParameter.Add("data", model);
+                        await NavigationService.NavigateAsync("DeviceVerificationView", navigationParameter);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
+                    await DialogService.ShowAlertAsync("Something Goes Wrong, Please Try Again.", "Error", "OK");
                 }
             }
             IsBusy = false;
@@ -302,6 +310,7 @@ namespace Module.Wallet.ViewModels.Dorvenor
             catch (Exception e)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
+                await DialogService.ShowAlertAsync("Something Goes Wrong, Please Try Again.", "Error", "OK");
             }
         }
         private void AddValidations()
