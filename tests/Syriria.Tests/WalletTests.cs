@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Module.Core.Views;
+using Module.Wallet.ViewModels.Banking;
 using Module.Wallet.ViewModels.Dorvenor;
 using Module.Wallet.Views;
 using Module.Wallet.Views.Banking;
@@ -249,12 +250,32 @@ namespace Syriria.Tests
 
             s.TypeInto("Jumlah", "900000");
             Assert.Equal("500000", s.Elements.Single(e => e.Label == "Jumlah").Text);
+            s.TypeInto("Jumlah", "10000000000");
+            Assert.Equal("500000", s.Elements.Single(e => e.Label == "Jumlah").Text);
 
             s.TapText("Lanjut");
             app.EnterPin("999999");
             Assert.Equal("PIN yang Anda masukkan salah.", LastAlert());
             Assert.IsType<PinView>(s.CurrentPage);
             Assert.Equal(500000, Balance(app, "u-0001", "syriria"));
+        }
+
+        [Fact]
+        public void A_cash_out_with_the_network_down_stops_the_list_spinner_and_still_asks_the_PIN()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            s.TapText("Cash out");
+            Assert.True(s.Shows("Bank Central Asia"), s.Render());
+            app.NetworkDown();
+
+            s.TapText("Refresh");
+            Assert.False(((SelectBankingViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            s.TapText("Pilih");
+            s.TypeInto("Jumlah", "50000");
+            s.TapText("Lanjut");
+            Assert.IsType<PinView>(s.CurrentPage);
+            Assert.Empty(s.Errors);
         }
 
         [Fact]

@@ -136,7 +136,6 @@ namespace Module.Wallet.ViewModels.Banking
         {
             try
             {
-                // The flag is only cleared on the success path. After an exception it stays true.
                 IsRefreshing = true;
                 if ( _userInfo != null)
                 {
@@ -155,10 +154,12 @@ namespace Module.Wallet.ViewModels.Banking
             }
             catch (ServiceAuthenticationException serviceAuthenticationException)
             {
+                IsRefreshing = false;
                 await CheckAuthentication();
             }
             catch (Exception e)
             {
+                IsRefreshing = false;
                 Crashes.TrackError(e);
             }
         }

@@ -210,11 +210,12 @@ namespace Module.Wallet.ViewModels.Withdrawal
 
         private bool ValidateAmount()
         {
-            if (!string.IsNullOrEmpty(_amount.Value))
+            // Without a loaded wallet, or for text that is no number, nothing is capped and the
+            // rules below judge the amount.
+            if (!string.IsNullOrEmpty(_amount.Value) && this.Wallet != null && decimal.TryParse(_amount.Value, out decimal inputValue))
             {
                 // Amounts above the balance are replaced by the balance truncated to whole units.
                 // For example, a balance of 25500.75 gives "25500".
-                int inputValue = int.Parse(_amount.Value);
                 int walletValue = Decimal.ToInt32(this.Wallet.Balance);
                 if (inputValue > this.Wallet.Balance)
                 {
