@@ -2,8 +2,10 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Module.Core.Views;
+using Module.Wallet.ViewModels;
 using Module.Wallet.ViewModels.Banking;
 using Module.Wallet.ViewModels.Dorvenor;
+using Module.Wallet.ViewModels.Transactions;
 using Module.Wallet.Views;
 using Module.Wallet.Views.Banking;
 using Module.Wallet.Views.Dorvenor;
@@ -276,6 +278,36 @@ namespace Syriria.Tests
             s.TapText("Lanjut");
             Assert.IsType<PinView>(s.CurrentPage);
             Assert.Empty(s.Errors);
+        }
+
+        [Fact]
+        public void With_the_network_down_the_history_and_the_wallet_list_stop_their_spinners()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            app.NetworkDown();
+
+            s.TapText("History");
+            Assert.False(((TransactionHistoryViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            s.TapText("Home");
+            s.TapText("Rp500.000");
+            s.TapText("Refresh");
+            var wallets = (WalletListViewModel)s.CurrentPage.BindingContext;
+            Assert.False(wallets.IsRefreshing || wallets.IsBusy);
+            Assert.Empty(s.Errors);
+        }
+
+        [Fact]
+        public void In_Indonesian_number_formats_the_wallet_list_finds_the_wallets()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000001", "111111");
+                var s = app.Screen;
+                s.Tap(s.Elements.First(e => e.Kind == "tile").Number); // the wallet card
+                Assert.IsType<WalletListView>(s.CurrentPage);
+                Assert.True(s.Shows(Rp(500000)) && s.Shows(Rp(250000)), s.Render());
+            }
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using Module.Wallet.Services;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -341,25 +342,33 @@ namespace Module.Wallet.ViewModels
             IsBusy = true;
             UserInfos = SettingsService.AuthData;
 
-            (double latitude, double longitude) = await _locationService.GetLastGpsLocation();
-
-            // Without GPS permission the user is sent to the main view and IsBusy stays true,
-            // because this return skips the reset at the end.
-            if (!SettingsService.AllowGpsLocation)
+            // A failing location or geocoding call is logged, and the busy flag is still cleared.
+            try
             {
-                await DialogService.ShowAlertAsync("Allow GPS Access to use", "GPS Access", "OK");
+                (double latitude, double longitude) = await _locationService.GetLastGpsLocation();
 
-                await NavigationService.NavigateAsync("/CustomNavigationView/MainView");
-                return;
+                // Without GPS permission the user is sent to the main view and IsBusy stays true,
+                // because this return skips the reset at the end.
+                if (!SettingsService.AllowGpsLocation)
+                {
+                    await DialogService.ShowAlertAsync("Allow GPS Access to use", "GPS Access", "OK");
+
+                    await NavigationService.NavigateAsync("/CustomNavigationView/MainView");
+                    return;
+                }
+
+                // Coordinates are turned into text with the invariant culture, so the decimal
+                // separator is a point whatever the device locale.
+                _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(CultureInfo.InvariantCulture),
+                                                                             longitude.ToString(CultureInfo.InvariantCulture),
+                                                                             SettingsService.GoogleMapsKey);
+
+                await GetWallets();
             }
-
-            // Coordinates are turned into text with the current culture, so the decimal separator
-            // follows the device locale.
-            _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(),
-                                                                         longitude.ToString(),
-                                                                         SettingsService.GoogleMapsKey);
-
-            await GetWallets();
+            catch (Exception exception)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(exception);
+            }
 
             IsBusy = false;
         }

@@ -118,10 +118,12 @@ namespace Module.Wallet.ViewModels.Transactions
             }
             catch (ServiceAuthenticationException)
             {
+                IsRefreshing = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
+                IsRefreshing = false;
                 Crashes.TrackError(ex);
             }
         }
