@@ -197,6 +197,33 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void Adding_a_bank_account_with_the_network_down_says_the_save_and_the_bank_list_failed()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            s.TapText("Account");
+            s.TapText("Account Bank");
+            s.TapText("Tambah Rekening");
+            s.TypeInto("Pilih Bank", "Bank Mandiri");
+            s.TypeInto("Nama Pemilik", "Tari Pengguna");
+            s.TypeInto("Nomor Rekening", "1180012345678");
+            s.TapText("Simpan");
+            app.NetworkDown();
+
+            var shown = Dialogs.Shown.Count;
+            app.EnterPin("111111");
+            Assert.Equal(new[] { "Something Goes Wrong, Please Try Again." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
+            Assert.IsType<PinView>(s.CurrentPage);
+
+            s.Back();
+            s.Back();
+            Assert.False(((BankingListViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            shown = Dialogs.Shown.Count;
+            s.TapText("Tambah Rekening");
+            Assert.Equal(new[] { "Something Goes Wrong, Please Try Again." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
+        }
+
+        [Fact]
         public void Deleting_a_bank_account_is_refused_with_a_wrong_PIN_and_done_with_the_right_one()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");

@@ -191,6 +191,7 @@ namespace Module.Wallet.ViewModels.Banking
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                await DialogService.ShowAlertAsync("Something Goes Wrong, Please Try Again.");
             }
 
         }
@@ -263,6 +264,7 @@ namespace Module.Wallet.ViewModels.Banking
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                await DialogService.ShowAlertAsync("Something Goes Wrong, Please Try Again.");
             }
 
             return false;

@@ -148,8 +148,6 @@ namespace Module.Wallet.ViewModels.Banking
         {
             try
             {
-                // If an exception is thrown, IsRefreshing is never set back to false, so the
-                // refresh indicator can stay on.
                 IsRefreshing = true;
                 if ( _userInfo != null)
                 {
@@ -169,10 +167,12 @@ namespace Module.Wallet.ViewModels.Banking
             }
             catch (ServiceAuthenticationException serviceAuthenticationException)
             {
+                IsRefreshing = false;
                 await CheckAuthentication();
             }
             catch (Exception e)
             {
+                IsRefreshing = false;
                 Crashes.TrackError(e);
             }
         }
