@@ -250,9 +250,9 @@ namespace Module.Wallet.ViewModels.Topup
             int value = 0;
             if (this.Amount.Value != null)
             {
-                // Amount.Value and the preset amount must be whole digits, or int.Parse throws
-                // FormatException.
-                value = int.Parse(this.Amount.Value);
+                // An entry that is empty or not whole digits counts as 0, so the preset replaces
+                // it.
+                int.TryParse(this.Amount.Value, out value);
             }
 
             int total = value + int.Parse(amount);

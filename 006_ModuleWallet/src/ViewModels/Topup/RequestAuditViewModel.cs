@@ -137,12 +137,15 @@ namespace Module.Wallet.ViewModels.Topup
                 // source would otherwise look equal.
                 ImgSource = null;
                 // The bytes are copied out now, so the upload does not depend on the media file
-                // staying open.
-                SelectedFile = new ImageBase
+                // staying open; the stream they are read from is closed once they are copied.
+                using (var picked = selectedFile.GetStream())
                 {
-                    DataArray = FFImageLoading.StreamExtensions.ToByteArray(selectedFile.GetStream()),
-                    ImageName = selectedFile.Path
-                };
+                    SelectedFile = new ImageBase
+                    {
+                        DataArray = FFImageLoading.StreamExtensions.ToByteArray(picked),
+                        ImageName = selectedFile.Path
+                    };
+                }
                 // The stream factory disposes the media file after opening one stream. The image
                 // control may call it only once, because a second call would run on a disposed
                 // file.
@@ -155,10 +158,10 @@ namespace Module.Wallet.ViewModels.Topup
             }
             catch (Exception e)
             {
-                // The error is written to the console and then rethrown, so the command's caller
-                // still sees the failure.
+                // The error is written to the console and logged; rethrown from the async command
+                // it would end the app.
                 Console.WriteLine(e);
-                throw;
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(e);
             }
         }
         
