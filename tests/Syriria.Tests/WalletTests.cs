@@ -350,7 +350,7 @@ namespace Syriria.Tests
                     var wallet = store.WalletOf("u-0001", "syriria");
                     var order = store.Record(wallet, "transaction", "OrderId=1001|PaymentMethod=wallet", 30000, true, "success", "wallet", Store.SyririaVendor);
                     order.TransactionTime = DateTime.UtcNow.AddMinutes(-20);
-                    var pln = store.Record(wallet, "transaction", "Type=prepaid|BillerType=prepaid|BillerName=pln|BillerProduct=Prepaid PLN Token 20rb|CustomerNo=12345678901|CustomerName=SITI AMINAH",
+                    var pln = store.Record(wallet, "transaction", "BillerType=prepaid|Type=payment|BillerName=pln|BillerProduct=Prepaid PLN Token 20rb|CustomerNo=12345678901|CustomerName=SITI AMINAH",
                                            22500, true, "success", "wallet", Store.BillerVendor);
                     pln.TransactionTime = DateTime.UtcNow.AddMinutes(-10);
                     plnTrx = pln.TransactionId;
@@ -378,7 +378,7 @@ namespace Syriria.Tests
                 s.Back();
 
                 s.Tap(s.Elements.Where(e => e.Kind == "tile").ElementAt(1).Number);
-                Assert.True(s.Shows(plnTrx) && !s.Shows("Lihat Pesanan"), s.Render());
+                Assert.True(s.Shows(plnTrx) && s.Shows("Type: payment") && !s.Shows("Lihat Pesanan"), s.Render());
                 s.TapText("Lihat Token Listrik");
                 Assert.True(s.Shows("1111-2222-3333-4444-5555"), s.Render());
             }

@@ -32,13 +32,13 @@ namespace Module.Wallet.Extensions
         public string CustomerRefNo { get; set; }
 
         /// <summary>
-        /// Takes the first segment containing "name=", so a key that ends with another key's name
-        /// can match it; order in the string decides. The text after the last '=' wins, so a value
-        /// containing '=' keeps only its tail. A missing key gives "", never null.
+        /// Takes the first segment starting with "name=", so a key that ends with another key's
+        /// name (Type in BillerType) never matches it. The text after the last '=' wins, so a
+        /// value containing '=' keeps only its tail. A missing key gives "", never null.
         /// </summary>
         private string FindKeyAndReturnValue(List<string> datas, string name)
         {
-            List<string> adata = datas.Where(x => x.Contains(name + "=")).ToList();
+            List<string> adata = datas.Where(x => x.StartsWith(name + "=", StringComparison.Ordinal)).ToList();
             if (adata.Count > 0)
             {
                 return adata.First().Split('=').Last();
