@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 
@@ -30,9 +31,9 @@ namespace Module.Wallet.Models
             get
             {
                 // Produces "Key=value|" pairs, each one ending with '|', and null properties
-                // become empty values. Latitude and Longitude use double.ToString(), so the
-                // current culture sets the decimal separator.
-                string str = "PaymentMethod=" + PaymentMethod + "|AreaLevel1=" + AreaLevel1 + "|AreaLevel2=" + AreaLevel2 + "|AreaLevel3=" + AreaLevel3 + "|AreaLevel4=" + AreaLevel4 + "|Latitude=" + Latitude.ToString() + "|Longitude=" + Longitude.ToString() + "|UserName=" + UserName + "|UserId=" + UserId + "|";
+                // become empty values. Latitude and Longitude use the invariant culture, so the
+                // decimal separator is a point whatever the device locale.
+                string str = "PaymentMethod=" + PaymentMethod + "|AreaLevel1=" + AreaLevel1 + "|AreaLevel2=" + AreaLevel2 + "|AreaLevel3=" + AreaLevel3 + "|AreaLevel4=" + AreaLevel4 + "|Latitude=" + Latitude.ToString(CultureInfo.InvariantCulture) + "|Longitude=" + Longitude.ToString(CultureInfo.InvariantCulture) + "|UserName=" + UserName + "|UserId=" + UserId + "|";
                 // Base64 over the UTF-8 bytes keeps '|' and '=' from clashing with the form
                 // encoding. For example, "A" encodes to "QQ==".
                 return System.Convert.ToBase64String(Encoding.UTF8.GetBytes(str));
