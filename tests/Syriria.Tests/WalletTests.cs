@@ -2,6 +2,10 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Module.Core.Views;
+using Module.Wallet.ViewModels;
+using Module.Wallet.ViewModels.Banking;
+using Module.Wallet.ViewModels.Dorvenor;
+using Module.Wallet.ViewModels.Transactions;
 using Module.Wallet.Views;
 using Module.Wallet.Views.Banking;
 using Module.Wallet.Views.Dorvenor;
@@ -127,6 +131,12 @@ namespace Syriria.Tests
             {
                 Assert.False(app.Server.Store.WalletOf("u-0005", "bankdki").IsLinked);
             }
+
+            app.NetworkDown();
+            FillDorvenorForm(s, "123456", "123456");
+            Assert.Equal("Something Goes Wrong, Please Try Again.", LastAlert());
+            Assert.False(((RegisterBankDKIViewModel)s.CurrentPage.BindingContext).IsBusy);
+            Assert.Empty(s.Errors);
         }
 
         [Fact]
@@ -187,6 +197,33 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void Adding_a_bank_account_with_the_network_down_says_the_save_and_the_bank_list_failed()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            s.TapText("Account");
+            s.TapText("Account Bank");
+            s.TapText("Tambah Rekening");
+            s.TypeInto("Pilih Bank", "Bank Mandiri");
+            s.TypeInto("Nama Pemilik", "Tari Pengguna");
+            s.TypeInto("Nomor Rekening", "1180012345678");
+            s.TapText("Simpan");
+            app.NetworkDown();
+
+            var shown = Dialogs.Shown.Count;
+            app.EnterPin("111111");
+            Assert.Equal(new[] { "Something Goes Wrong, Please Try Again." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
+            Assert.IsType<PinView>(s.CurrentPage);
+
+            s.Back();
+            s.Back();
+            Assert.False(((BankingListViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            shown = Dialogs.Shown.Count;
+            s.TapText("Tambah Rekening");
+            Assert.Equal(new[] { "Something Goes Wrong, Please Try Again." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
+        }
+
+        [Fact]
         public void Deleting_a_bank_account_is_refused_with_a_wrong_PIN_and_done_with_the_right_one()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");
@@ -242,12 +279,62 @@ namespace Syriria.Tests
 
             s.TypeInto("Jumlah", "900000");
             Assert.Equal("500000", s.Elements.Single(e => e.Label == "Jumlah").Text);
+            s.TypeInto("Jumlah", "10000000000");
+            Assert.Equal("500000", s.Elements.Single(e => e.Label == "Jumlah").Text);
 
             s.TapText("Lanjut");
             app.EnterPin("999999");
             Assert.Equal("PIN yang Anda masukkan salah.", LastAlert());
             Assert.IsType<PinView>(s.CurrentPage);
             Assert.Equal(500000, Balance(app, "u-0001", "syriria"));
+        }
+
+        [Fact]
+        public void A_cash_out_with_the_network_down_stops_the_list_spinner_and_still_asks_the_PIN()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            s.TapText("Cash out");
+            Assert.True(s.Shows("Bank Central Asia"), s.Render());
+            app.NetworkDown();
+
+            s.TapText("Refresh");
+            Assert.False(((SelectBankingViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            s.TapText("Pilih");
+            s.TypeInto("Jumlah", "50000");
+            s.TapText("Lanjut");
+            Assert.IsType<PinView>(s.CurrentPage);
+            Assert.Empty(s.Errors);
+        }
+
+        [Fact]
+        public void With_the_network_down_the_history_and_the_wallet_list_stop_their_spinners()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var s = app.Screen;
+            app.NetworkDown();
+
+            s.TapText("History");
+            Assert.False(((TransactionHistoryViewModel)s.CurrentPage.BindingContext).IsRefreshing);
+            s.TapText("Home");
+            s.TapText("Rp500.000");
+            s.TapText("Refresh");
+            var wallets = (WalletListViewModel)s.CurrentPage.BindingContext;
+            Assert.False(wallets.IsRefreshing || wallets.IsBusy);
+            Assert.Empty(s.Errors);
+        }
+
+        [Fact]
+        public void In_Indonesian_number_formats_the_wallet_list_finds_the_wallets()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000001", "111111");
+                var s = app.Screen;
+                s.Tap(s.Elements.First(e => e.Kind == "tile").Number); // the wallet card
+                Assert.IsType<WalletListView>(s.CurrentPage);
+                Assert.True(s.Shows(Rp(500000)) && s.Shows(Rp(250000)), s.Render());
+            }
         }
 
         [Fact]
@@ -263,7 +350,7 @@ namespace Syriria.Tests
                     var wallet = store.WalletOf("u-0001", "syriria");
                     var order = store.Record(wallet, "transaction", "OrderId=1001|PaymentMethod=wallet", 30000, true, "success", "wallet", Store.SyririaVendor);
                     order.TransactionTime = DateTime.UtcNow.AddMinutes(-20);
-                    var pln = store.Record(wallet, "transaction", "Type=prepaid|BillerType=prepaid|BillerName=pln|BillerProduct=Prepaid PLN Token 20rb|CustomerNo=12345678901|CustomerName=SITI AMINAH",
+                    var pln = store.Record(wallet, "transaction", "BillerType=prepaid|Type=payment|BillerName=pln|BillerProduct=Prepaid PLN Token 20rb|CustomerNo=12345678901|CustomerName=SITI AMINAH",
                                            22500, true, "success", "wallet", Store.BillerVendor);
                     pln.TransactionTime = DateTime.UtcNow.AddMinutes(-10);
                     plnTrx = pln.TransactionId;
@@ -291,7 +378,7 @@ namespace Syriria.Tests
                 s.Back();
 
                 s.Tap(s.Elements.Where(e => e.Kind == "tile").ElementAt(1).Number);
-                Assert.True(s.Shows(plnTrx) && !s.Shows("Lihat Pesanan"), s.Render());
+                Assert.True(s.Shows(plnTrx) && s.Shows("Type: payment") && !s.Shows("Lihat Pesanan"), s.Render());
                 s.TapText("Lihat Token Listrik");
                 Assert.True(s.Shows("1111-2222-3333-4444-5555"), s.Render());
             }
