@@ -114,6 +114,22 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_basket_confirmed_while_the_network_is_down_is_not_left_busy()
+        {
+            using var app = new AppSession().SignIn("081100000002", "222222");
+            var screen = app.Screen;
+            screen.TapText("Jual");
+            screen.TapText("Tambah Barang");
+            screen.TapText("PET");
+            screen.TapText("PET Bersih");
+            app.NetworkDown();
+            screen.TapText("Konfirmasi");
+
+            Assert.IsType<OrderBasketView>(screen.CurrentPage);
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderBasketViewModel)screen.CurrentPage.BindingContext).IsBusy);
+        }
+
+        [Fact]
         public void A_seller_edits_the_order_from_its_QR_and_the_same_order_changes()
         {
             using var app = new AppSession().SignIn("081100000002", "222222");
@@ -134,6 +150,10 @@ namespace Syriria.Tests
             var order = app.Server.Store.Orders.Single();
             Assert.Equal(2, order.OrderItems.Single().Quantity);
             Assert.Equal(Budi, order.RecipientId);
+
+            app.NetworkDown();
+            screen.TapText("Edit");
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderBasketViewModel)screen.CurrentPage.BindingContext).IsBusy);
         }
 
         [Fact]

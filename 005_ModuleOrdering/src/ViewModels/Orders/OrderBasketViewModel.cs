@@ -196,16 +196,17 @@ namespace Module.Ordering.ViewModels.Orders
                     Items = items
                 };
                 InitializeOrderState();
-                // On either exception path, IsBusy is never reset to false.
                 IsBusy = false;
             }
             catch (ServiceAuthenticationException ex)
             {
                 _ = ex.Message;
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 Crashes.TrackError(e);
             }
         }
@@ -294,10 +295,12 @@ namespace Module.Ordering.ViewModels.Orders
             catch (ServiceAuthenticationException ex)
             {
                 _ = ex.Message;
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 Crashes.TrackError(e);
             }
         }
@@ -368,10 +371,12 @@ namespace Module.Ordering.ViewModels.Orders
             catch (ServiceAuthenticationException ex)
             {
                 _ = ex.Message;
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 Crashes.TrackError(e);
             }
         }
