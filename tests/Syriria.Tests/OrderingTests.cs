@@ -218,6 +218,17 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void The_waiting_payment_list_stops_refreshing_when_the_network_is_down()
+        {
+            using var app = new AppSession().SignIn("081100000004", "444444");
+            app.Screen.TapText("ic_notifications.png");
+            app.NetworkDown();
+            app.Screen.TapText("Refresh");
+
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderViewModel)app.Screen.CurrentPage.BindingContext).IsRefreshing);
+        }
+
+        [Fact]
         public void Cancelling_the_virtual_account_page_reports_it_and_goes_back_to_the_payment_methods()
         {
             using var app = new AppSession();

@@ -101,17 +101,17 @@ namespace Module.Ordering.ViewModels.Orders
                     OrderSchedules = await _orderingService.GetWaitingPaymentOrdersByUserId(_userInfo.UserId, SettingsService.AuthAccessToken);
                 }
                 
-                // Only reached on success or when there is no user. Both catch paths leave
-                // IsRefreshing true.
                 IsRefreshing = false;
             }
             catch (ServiceAuthenticationException e) 
             {   
+                IsRefreshing = false;
                 // Update auth token if expired
                 await CheckAuthentication();
             }
             catch (Exception exception)
             {
+                IsRefreshing = false;
                 // Any other failure is only reported to App Center and is not shown to the user.
                 Crashes.TrackError(exception);
             }
