@@ -434,6 +434,17 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_phone_in_Indonesian_number_formats_finds_the_pickup_address_on_the_map()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000001", "111111");
+                app.Screen.TapText("Schedule Pickup");
+                Assert.True(app.Screen.Shows("Jl. M.H. Thamrin"), app.Screen.Render());
+            }
+        }
+
+        [Fact]
         public void A_collector_finds_a_subscriber_nearby_and_records_the_pickup_by_scanning_their_QR_once_a_day()
         {
             using var app = new AppSession().SignIn("081100000003", "333333");
@@ -457,6 +468,18 @@ namespace Syriria.Tests
             screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
             Assert.Equal("Sampah pelanggan ini sudah dijemput hari ini.", LastAlert());
             Assert.Single(subscription.Pickups);
+        }
+
+        [Fact]
+        public void A_collector_whose_phone_uses_Indonesian_number_formats_finds_a_subscriber_nearby()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000003", "333333");
+                app.Screen.TapText("Pickup");
+                app.Screen.TapText("Refresh");
+                Assert.True(app.Screen.Shows("Ada pelanggan di sekitar: True"), app.Screen.Render());
+            }
         }
     }
 }

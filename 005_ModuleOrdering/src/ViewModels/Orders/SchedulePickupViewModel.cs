@@ -13,6 +13,7 @@ using Module.Ordering.Models;
 using Module.Ordering.Services;
 using Prism.Navigation;
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
@@ -325,11 +326,9 @@ namespace Module.Ordering.ViewModels.Orders
         {
             try
             {
-                // double.ToString() uses the current culture. Under a locale with a decimal comma,
-                // the coordinates are sent with commas.
                 var response = await _googleMapsApiService.GetReverseGeocoding(
-                    position.Latitude.ToString(),
-                    position.Longitude.ToString(), 
+                    position.Latitude.ToString(CultureInfo.InvariantCulture),
+                    position.Longitude.ToString(CultureInfo.InvariantCulture), 
                     SettingsService.GoogleMapsKey);
 
                 if (response != null)

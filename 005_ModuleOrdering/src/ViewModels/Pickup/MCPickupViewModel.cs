@@ -15,6 +15,7 @@ using Module.Ordering.Views.Payment;
 using Prism.Navigation;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
@@ -238,11 +239,11 @@ namespace Module.Ordering.ViewModels.Pickup
             try
             {
                 var placemark = await _googleMapsApiService.GetReverseGeocoding(
-                    position.Latitude.ToString(), position.Longitude.ToString(), SettingsService.GoogleMapsKey);
+                    position.Latitude.ToString(CultureInfo.InvariantCulture), position.Longitude.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
                 if (placemark != null)
                 {
                     var result = await _orderingService.RetrieveAndNotifyNearbySubscription(
-                        position.Latitude.ToString() + "," + position.Longitude.ToString(), _mcData.AreaLevel3, SettingsService.AuthAccessToken);
+                        position.Latitude.ToString(CultureInfo.InvariantCulture) + "," + position.Longitude.ToString(CultureInfo.InvariantCulture), _mcData.AreaLevel3, SettingsService.AuthAccessToken);
 
                     if (result != null)
                     {
