@@ -174,7 +174,7 @@ namespace Module.Ordering.ViewModels.Orders
         /// <summary>
         /// The progress button is shown only to the payer, and only while the order is in progress,
         /// submitted, or waiting for payment. With a schedule pickup, its own status must also be
-        /// in progress or waiting for payment, and IsBuy is left unchanged.
+        /// in progress or waiting for payment.
         /// </summary>
         private void InitState()
         {
@@ -189,6 +189,7 @@ namespace Module.Ordering.ViewModels.Orders
                     {
                         if (Order.SchedulePickup != null)
                         {
+                            IsBuy = Order.PayerId == SettingsService.AuthData.UserId;
                             switch (Order.SchedulePickup.SchedulePickupStatus.Name)
                             {
                                 case "inprogress":
