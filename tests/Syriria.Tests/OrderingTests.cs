@@ -114,6 +114,22 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_basket_confirmed_while_the_network_is_down_is_not_left_busy()
+        {
+            using var app = new AppSession().SignIn("081100000002", "222222");
+            var screen = app.Screen;
+            screen.TapText("Jual");
+            screen.TapText("Tambah Barang");
+            screen.TapText("PET");
+            screen.TapText("PET Bersih");
+            app.NetworkDown();
+            screen.TapText("Konfirmasi");
+
+            Assert.IsType<OrderBasketView>(screen.CurrentPage);
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderBasketViewModel)screen.CurrentPage.BindingContext).IsBusy);
+        }
+
+        [Fact]
         public void A_seller_edits_the_order_from_its_QR_and_the_same_order_changes()
         {
             using var app = new AppSession().SignIn("081100000002", "222222");
@@ -134,6 +150,10 @@ namespace Syriria.Tests
             var order = app.Server.Store.Orders.Single();
             Assert.Equal(2, order.OrderItems.Single().Quantity);
             Assert.Equal(Budi, order.RecipientId);
+
+            app.NetworkDown();
+            screen.TapText("Edit");
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderBasketViewModel)screen.CurrentPage.BindingContext).IsBusy);
         }
 
         [Fact]
@@ -195,6 +215,17 @@ namespace Syriria.Tests
             Assert.True(screen.Shows("CSR: Rp 600"), screen.Render());
             Assert.Equal("permatava", order.PaymentMethod);
             Assert.Equal(1000000m + 15000m, app.Server.Store.WalletOf(Budi, "syriria").Balance);
+        }
+
+        [Fact]
+        public void The_waiting_payment_list_stops_refreshing_when_the_network_is_down()
+        {
+            using var app = new AppSession().SignIn("081100000004", "444444");
+            app.Screen.TapText("ic_notifications.png");
+            app.NetworkDown();
+            app.Screen.TapText("Refresh");
+
+            Assert.False(((Module.Ordering.ViewModels.Orders.OrderViewModel)app.Screen.CurrentPage.BindingContext).IsRefreshing);
         }
 
         [Fact]
@@ -403,6 +434,17 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_phone_in_Indonesian_number_formats_finds_the_pickup_address_on_the_map()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000001", "111111");
+                app.Screen.TapText("Schedule Pickup");
+                Assert.True(app.Screen.Shows("Jl. M.H. Thamrin"), app.Screen.Render());
+            }
+        }
+
+        [Fact]
         public void A_collector_finds_a_subscriber_nearby_and_records_the_pickup_by_scanning_their_QR_once_a_day()
         {
             using var app = new AppSession().SignIn("081100000003", "333333");
@@ -426,6 +468,18 @@ namespace Syriria.Tests
             screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
             Assert.Equal("Sampah pelanggan ini sudah dijemput hari ini.", LastAlert());
             Assert.Single(subscription.Pickups);
+        }
+
+        [Fact]
+        public void A_collector_whose_phone_uses_Indonesian_number_formats_finds_a_subscriber_nearby()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000003", "333333");
+                app.Screen.TapText("Pickup");
+                app.Screen.TapText("Refresh");
+                Assert.True(app.Screen.Shows("Ada pelanggan di sekitar: True"), app.Screen.Render());
+            }
         }
     }
 }
