@@ -255,11 +255,41 @@ namespace Syriria.Tests
                 Assert.IsType<PinView>(app.Screen.CurrentPage);
                 Assert.Equal("submitted", order.OrderStatus.Name);
                 Assert.Equal(50000m, app.Server.Store.WalletOf(Eko, "syriria").Balance);
+
+                app.NetworkDown();
+                app.EnterPin("555555");
+                Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+                Assert.IsType<PinView>(app.Screen.CurrentPage);
+                Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
             }
             finally
             {
                 Environment.SetEnvironmentVariable("SYRIRIA_GPS", null);
             }
+        }
+
+        /// <summary>A collector takes a scheduled pickup from its QR, then pays for it, while the network is down.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void A_scheduled_pickup_that_cannot_be_taken_or_paid_is_reported(bool taken)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, "u-0001", "submitted", 3);
+            order.Name = "Schedule Pickup";
+            order.SchedulePickup = new SchedulePickup { SchedulePickupStatus = OrderingEndpoints.Status("submitted"), Address = "Jl. Kemang Raya", ScheduledDate = DateTime.Today, ScheduledTime = "Noon 11AM-2PM" };
+            app.SignIn("081100000004", "444444");
+            OpenPaymentMethods(app, order);
+            if (taken)
+            {
+                app.Screen.TapText("Bayar dengan Virtual Account");
+                WaitFor(app.Screen, () => app.Screen.CurrentPage is PaymentConfirmationView);
+            }
+            app.NetworkDown();
+            app.Screen.TapText(taken ? "Bayar" : "Bayar dengan Virtual Account");
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
         }
 
         [Fact]

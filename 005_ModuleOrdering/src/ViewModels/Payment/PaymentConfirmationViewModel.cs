@@ -84,7 +84,7 @@ namespace Module.Ordering.ViewModels.Payment
                 {
                     await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.",
                         "Error", "OK");
-                    // This early return leaves IsBusy true.
+                    IsBusy = false;
                     return;
                 }
 
@@ -106,12 +106,15 @@ namespace Module.Ordering.ViewModels.Payment
             }
             catch (ServiceAuthenticationException)
             {
-                // Neither catch path resets IsBusy, so after an exception the page stays busy.
+                IsBusy = false;
                 await base.CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.",
+                   "Error", "OK");
             }
         }
     }

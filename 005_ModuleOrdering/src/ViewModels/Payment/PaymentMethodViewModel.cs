@@ -332,8 +332,8 @@ namespace Module.Ordering.ViewModels.Payment
         }
 
         /// <summary>
-        /// When the service reports failure, a generic alert is shown. When an exception is caught,
-        /// IsBusy is not cleared.
+        /// When the service reports failure or the request fails, a generic alert is shown; an
+        /// authentication failure checks the session instead.
         /// </summary>
         public async Task ConfirmSchedulePickupAsync()
         {
@@ -360,11 +360,14 @@ namespace Module.Ordering.ViewModels.Payment
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
 
@@ -531,8 +534,8 @@ namespace Module.Ordering.ViewModels.Payment
         }
 
         /// <summary>
-        /// Returns false only when the command is missing or the service returns an error object. A
-        /// null result counts as success. Caught exceptions also fall through to return true.
+        /// Returns true only when the service returns no error object; a missing command, an error
+        /// object or a caught exception returns false, so the PIN page stays open.
         /// </summary>
         private async Task<bool> PinActionAsync(string pin)
         {
@@ -554,6 +557,7 @@ namespace Module.Ordering.ViewModels.Payment
                     await DialogService.ShowAlertAsync(result.Message, "Error Occurred", "OK");
                     return false;
                 }
+                return true;
             }
             catch (ServiceAuthenticationException)
             {
@@ -562,9 +566,10 @@ namespace Module.Ordering.ViewModels.Payment
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
