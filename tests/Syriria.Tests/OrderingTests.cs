@@ -268,6 +268,47 @@ namespace Syriria.Tests
             }
         }
 
+        /// <summary>The order cannot be read again on the payment methods: the network is down, or another
+        /// buyer has paid it meanwhile.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void The_payment_methods_are_not_left_loading_when_the_order_cannot_be_read(bool networkDown)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, Budi, "submitted", 1);
+            app.SignIn("081100000005", "555555");
+            app.Screen.TapText("Scan QR");
+            app.Screen.Scan(Qr(order.Id));
+            if (networkDown)
+            {
+                app.NetworkDown();
+            }
+            else
+            {
+                order.PayerId = Dewi;
+                order.OrderStatus = OrderingEndpoints.Status("completed");
+            }
+            app.Screen.TapText("Konfirmasi");
+
+            Assert.IsType<PaymentMethodView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+        }
+
+        [Fact]
+        public void The_payment_methods_load_the_wallets_on_a_phone_set_to_Indonesian()
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, Budi, "submitted", 1);
+            app.SignIn("081100000004", "444444");
+            using (AppSession.Culture("id-ID"))
+            {
+                OpenPaymentMethods(app, order);
+                Assert.DoesNotContain("<Bayar dengan DorvenorPay> (disabled)", app.Screen.Render());
+                Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+            }
+        }
+
         /// <summary>A collector takes a scheduled pickup from its QR, then pays for it, while the network is down.</summary>
         [Theory]
         [InlineData(false)]

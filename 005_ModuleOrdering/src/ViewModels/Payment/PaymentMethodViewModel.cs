@@ -22,6 +22,7 @@ using Newtonsoft.Json;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -270,7 +271,16 @@ namespace Module.Ordering.ViewModels.Payment
                 return;
             }
 
-            _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(), longitude.ToString(), SettingsService.GoogleMapsKey);
+            try
+            {
+                _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(CultureInfo.InvariantCulture), longitude.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                IsBusy = false;
+                return;
+            }
 
             // A missing "data" value or an id of 0 means no order is loaded. The screen then stays
             // with zero totals, and SelectedVM stays null.
@@ -278,8 +288,13 @@ namespace Module.Ordering.ViewModels.Payment
             if (result != 0)
             {
                 await FetchOrder(result);
-                // If FetchOrder failed and only logged its error, SelectedVM is null here and this
-                // line throws.
+                // FetchOrder only logs its errors, so a failed load leaves SelectedVM null and the
+                // screen with zero totals.
+                if (SelectedVM == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 _name = SelectedVM.Name;
                 CalculateTotalAmount();
 
