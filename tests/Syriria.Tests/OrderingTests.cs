@@ -348,6 +348,33 @@ namespace Syriria.Tests
             Assert.Null(order.RecipientId);
         }
 
+        /// <summary>The network goes down before the scanned order is read, or before the seller takes it.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void The_payment_details_report_a_lost_network_and_are_not_left_loading(bool read)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, Dewi, null, "submitted", 1);
+            app.SignIn("081100000002", "222222");
+            app.Screen.TapText("Scan QR");
+            if (read)
+            {
+                app.Screen.Scan(Qr(order.Id));
+                app.NetworkDown();
+                app.Screen.TapText("Konfirmasi");
+            }
+            else
+            {
+                app.NetworkDown();
+                app.Screen.Scan(Qr(order.Id));
+            }
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.IsType<PaymentDetailsView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+        }
+
         /// <summary>A code that is not the app's JSON, and a pickup code scanned by anyone but a verified collector.</summary>
         [Theory]
         [InlineData("hello", "Selain QR Syriria, App ini belum supported.")]

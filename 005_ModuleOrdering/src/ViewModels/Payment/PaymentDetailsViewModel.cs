@@ -148,11 +148,14 @@ namespace Module.Ordering.ViewModels.Payment
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await base.CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
         private async Task FetchOrder(QRData data)
@@ -161,7 +164,7 @@ namespace Module.Ordering.ViewModels.Payment
             {
                 IsBusy = true;
                 // QR data must be a numeric order id; a non-numeric value throws FormatException,
-                // which is reported to App Center and leaves IsBusy true.
+                // which is reported to App Center and shown as an error.
                 var order = await _orderingService.GetOrderDetailsByOrderIdAsync(Int32.Parse(data.Data), SettingsService.AuthAccessToken);
                 // The user is the buyer when the order has no payer yet or the user is the payer;
                 // the flag is passed into each item's DTO conversion.
@@ -183,11 +186,14 @@ namespace Module.Ordering.ViewModels.Payment
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await base.CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
         
