@@ -524,6 +524,12 @@ namespace Syriria.Tests
             screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
             Assert.Equal("Sampah pelanggan ini sudah dijemput hari ini.", LastAlert());
             Assert.Single(subscription.Pickups);
+
+            app.NetworkDown();
+            screen.TapText("Scan QR");
+            screen.TapText("Allow camera access");
+            screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
         }
     }
 }

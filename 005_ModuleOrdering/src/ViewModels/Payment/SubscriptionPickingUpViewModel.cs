@@ -90,6 +90,7 @@ namespace Module.Ordering.ViewModels.Payment
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
 
