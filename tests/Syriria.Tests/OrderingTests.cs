@@ -444,6 +444,22 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_subscription_that_cannot_be_sent_is_reported_and_the_PIN_page_stays()
+        {
+            using var app = new AppSession().SignIn("081100000005", "555555");
+            app.Screen.TapText("MounTPS");
+            app.Screen.TapText("Berlangganan");
+            app.Screen.TapText("Add Location");
+            app.Screen.TapText("Bayar Sekali");
+            app.NetworkDown();
+            app.EnterPin("555555");
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.IsType<PinView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+        }
+
+        [Fact]
         public void A_subscriber_moves_the_pickup_address_and_stopping_keeps_the_paid_period()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");

@@ -147,17 +147,18 @@ namespace Module.Ordering.ViewModels.Subscription
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
             }
         }
 
         /// <summary>
-        /// Returns false when the PIN page should stay open. It also returns true after a caught
-        /// exception, so the PIN page treats that case as success.
+        /// Returns false when the PIN page should stay open, as it does after a caught exception.
         /// </summary>
         private async Task<bool> PinActionAsync(string pin)
         {
@@ -180,6 +181,7 @@ namespace Module.Ordering.ViewModels.Subscription
                     await DialogService.ShowAlertAsync(result.Message, "Error", "OK");
                     return false;
                 }
+                return true;
             }
             catch (ServiceAuthenticationException)
             {
@@ -188,9 +190,10 @@ namespace Module.Ordering.ViewModels.Subscription
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
 
-            return true;
+            return false;
         }
 
         private async Task SuccessAsync(string message)
