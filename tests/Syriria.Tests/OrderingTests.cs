@@ -480,6 +480,43 @@ namespace Syriria.Tests
             Assert.False(screen.Shows("Berhenti Berlangganan"), screen.Render());
         }
 
+        /// <summary>The network goes down before the dashboard loads, or before stopping the subscription.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void The_subscription_dashboard_is_not_left_loading_when_the_network_is_down(bool opened)
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            if (opened)
+            {
+                app.Screen.TapText("MounTPS");
+            }
+            app.NetworkDown();
+            app.Screen.TapText(opened ? "Berhenti Berlangganan" : "MounTPS");
+
+            Assert.IsType<SubscriptionDashboardView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+            if (opened)
+            {
+                Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            }
+        }
+
+        [Fact]
+        public void A_subscription_paid_meanwhile_no_longer_offers_subscribing_when_the_dashboard_shows_again()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var subscription = app.Server.Store.Subscriptions.Single();
+            subscription.IsActive = false;
+            app.Screen.TapText("MounTPS");
+            app.Screen.TapText("Berlangganan");
+            subscription.IsActive = true;
+            app.Screen.Back();
+
+            Assert.True(app.Screen.Shows("Status Langganan: Aktif"), app.Screen.Render());
+            Assert.False(app.Screen.Shows("<Berlangganan>"), app.Screen.Render());
+        }
+
         /// <summary>The map is moved, then a searched place is taken; an earlier date may still be chosen
         /// after a later one; no time slot, no next step.</summary>
         [Fact]

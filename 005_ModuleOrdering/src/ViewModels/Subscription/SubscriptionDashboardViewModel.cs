@@ -168,7 +168,6 @@ namespace Module.Ordering.ViewModels.Subscription
         {
             try
             {
-                // IsBusy is reset only on the normal path; if either catch runs, it stays true.
                 IsBusy = true;
 
                 _unsubscribeVM = new UnsubscribeCommand()
@@ -193,11 +192,14 @@ namespace Module.Ordering.ViewModels.Subscription
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
 
@@ -380,10 +382,12 @@ namespace Module.Ordering.ViewModels.Subscription
                     if (SubscriptionInfo.ValidTillDate < DateTime.UtcNow)
                     {
                         ShowSubscribe = true;
+                        ShowUnSubscribe = false;
                         StatusLangganan = "Tidak Aktif";
                     }
                     else
                     {
+                        ShowSubscribe = false;
                         if (SubscriptionInfo.IsAutoPayment)
                         {
                             ShowUnSubscribe = true;
@@ -403,11 +407,13 @@ namespace Module.Ordering.ViewModels.Subscription
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
             }
         }
     }
