@@ -286,11 +286,82 @@ namespace Syriria.Tests
                 Assert.IsType<PinView>(app.Screen.CurrentPage);
                 Assert.Equal("submitted", order.OrderStatus.Name);
                 Assert.Equal(50000m, app.Server.Store.WalletOf(Eko, "syriria").Balance);
+
+                app.NetworkDown();
+                app.EnterPin("555555");
+                Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+                Assert.IsType<PinView>(app.Screen.CurrentPage);
+                Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
             }
             finally
             {
                 Environment.SetEnvironmentVariable("SYRIRIA_GPS", null);
             }
+        }
+
+        /// <summary>The order cannot be read again on the payment methods: the network is down, or another
+        /// buyer has paid it meanwhile.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void The_payment_methods_are_not_left_loading_when_the_order_cannot_be_read(bool networkDown)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, Budi, "submitted", 1);
+            app.SignIn("081100000005", "555555");
+            app.Screen.TapText("Scan QR");
+            app.Screen.Scan(Qr(order.Id));
+            if (networkDown)
+            {
+                app.NetworkDown();
+            }
+            else
+            {
+                order.PayerId = Dewi;
+                order.OrderStatus = OrderingEndpoints.Status("completed");
+            }
+            app.Screen.TapText("Konfirmasi");
+
+            Assert.IsType<PaymentMethodView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+        }
+
+        [Fact]
+        public void The_payment_methods_load_the_wallets_on_a_phone_set_to_Indonesian()
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, Budi, "submitted", 1);
+            app.SignIn("081100000004", "444444");
+            using (AppSession.Culture("id-ID"))
+            {
+                OpenPaymentMethods(app, order);
+                Assert.DoesNotContain("<Bayar dengan DorvenorPay> (disabled)", app.Screen.Render());
+                Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+            }
+        }
+
+        /// <summary>A collector takes a scheduled pickup from its QR, then pays for it, while the network is down.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void A_scheduled_pickup_that_cannot_be_taken_or_paid_is_reported(bool taken)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, null, "u-0001", "submitted", 3);
+            order.Name = "Schedule Pickup";
+            order.SchedulePickup = new SchedulePickup { SchedulePickupStatus = OrderingEndpoints.Status("submitted"), Address = "Jl. Kemang Raya", ScheduledDate = DateTime.Today, ScheduledTime = "Noon 11AM-2PM" };
+            app.SignIn("081100000004", "444444");
+            OpenPaymentMethods(app, order);
+            if (taken)
+            {
+                app.Screen.TapText("Bayar dengan Virtual Account");
+                WaitFor(app.Screen, () => app.Screen.CurrentPage is PaymentConfirmationView);
+            }
+            app.NetworkDown();
+            app.Screen.TapText(taken ? "Bayar" : "Bayar dengan Virtual Account");
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
         }
 
         [Fact]
@@ -306,6 +377,33 @@ namespace Syriria.Tests
             Assert.Equal("Anda tidak bisa menjual kepada diri sendiri.", LastAlert());
             Assert.IsType<PaymentDetailsView>(app.Screen.CurrentPage);
             Assert.Null(order.RecipientId);
+        }
+
+        /// <summary>The network goes down before the scanned order is read, or before the seller takes it.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void The_payment_details_report_a_lost_network_and_are_not_left_loading(bool read)
+        {
+            using var app = new AppSession();
+            var order = SeedOrder(app, Dewi, null, "submitted", 1);
+            app.SignIn("081100000002", "222222");
+            app.Screen.TapText("Scan QR");
+            if (read)
+            {
+                app.Screen.Scan(Qr(order.Id));
+                app.NetworkDown();
+                app.Screen.TapText("Konfirmasi");
+            }
+            else
+            {
+                app.NetworkDown();
+                app.Screen.Scan(Qr(order.Id));
+            }
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.IsType<PaymentDetailsView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
         }
 
         /// <summary>A code that is not the app's JSON, and a pickup code scanned by anyone but a verified collector.</summary>
@@ -377,6 +475,22 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void A_subscription_that_cannot_be_sent_is_reported_and_the_PIN_page_stays()
+        {
+            using var app = new AppSession().SignIn("081100000005", "555555");
+            app.Screen.TapText("MounTPS");
+            app.Screen.TapText("Berlangganan");
+            app.Screen.TapText("Add Location");
+            app.Screen.TapText("Bayar Sekali");
+            app.NetworkDown();
+            app.EnterPin("555555");
+
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            Assert.IsType<PinView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+        }
+
+        [Fact]
         public void A_subscriber_moves_the_pickup_address_and_stopping_keeps_the_paid_period()
         {
             using var app = new AppSession().SignIn("081100000001", "111111");
@@ -395,6 +509,43 @@ namespace Syriria.Tests
             Assert.True(screen.Shows("Status Langganan: Aktif"), screen.Render());
             Assert.True(screen.Shows("Pembayaran otomatis: False"), screen.Render());
             Assert.False(screen.Shows("Berhenti Berlangganan"), screen.Render());
+        }
+
+        /// <summary>The network goes down before the dashboard loads, or before stopping the subscription.</summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void The_subscription_dashboard_is_not_left_loading_when_the_network_is_down(bool opened)
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            if (opened)
+            {
+                app.Screen.TapText("MounTPS");
+            }
+            app.NetworkDown();
+            app.Screen.TapText(opened ? "Berhenti Berlangganan" : "MounTPS");
+
+            Assert.IsType<SubscriptionDashboardView>(app.Screen.CurrentPage);
+            Assert.False(app.Screen.Shows("(loading)"), app.Screen.Render());
+            if (opened)
+            {
+                Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
+            }
+        }
+
+        [Fact]
+        public void A_subscription_paid_meanwhile_no_longer_offers_subscribing_when_the_dashboard_shows_again()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var subscription = app.Server.Store.Subscriptions.Single();
+            subscription.IsActive = false;
+            app.Screen.TapText("MounTPS");
+            app.Screen.TapText("Berlangganan");
+            subscription.IsActive = true;
+            app.Screen.Back();
+
+            Assert.True(app.Screen.Shows("Status Langganan: Aktif"), app.Screen.Render());
+            Assert.False(app.Screen.Shows("<Berlangganan>"), app.Screen.Render());
         }
 
         /// <summary>The map is moved, then a searched place is taken; an earlier date may still be chosen
@@ -468,6 +619,12 @@ namespace Syriria.Tests
             screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
             Assert.Equal("Sampah pelanggan ini sudah dijemput hari ini.", LastAlert());
             Assert.Single(subscription.Pickups);
+
+            app.NetworkDown();
+            screen.TapText("Scan QR");
+            screen.TapText("Allow camera access");
+            screen.Scan("{\"Name\":\"SubscriptionPickup\",\"Data\":\"" + subscription.Id + "\"}");
+            Assert.Equal("Something gone wrong. restart your app and try again. if error persist contact your admin.", LastAlert());
         }
 
         [Fact]

@@ -22,6 +22,7 @@ using Newtonsoft.Json;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -270,7 +271,16 @@ namespace Module.Ordering.ViewModels.Payment
                 return;
             }
 
-            _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(), longitude.ToString(), SettingsService.GoogleMapsKey);
+            try
+            {
+                _geocoding = await _googleMapsApiService.GetReverseGeocoding(latitude.ToString(CultureInfo.InvariantCulture), longitude.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                IsBusy = false;
+                return;
+            }
 
             // A missing "data" value or an id of 0 means no order is loaded. The screen then stays
             // with zero totals, and SelectedVM stays null.
@@ -278,8 +288,13 @@ namespace Module.Ordering.ViewModels.Payment
             if (result != 0)
             {
                 await FetchOrder(result);
-                // If FetchOrder failed and only logged its error, SelectedVM is null here and this
-                // line throws.
+                // FetchOrder only logs its errors, so a failed load leaves SelectedVM null and the
+                // screen with zero totals.
+                if (SelectedVM == null)
+                {
+                    IsBusy = false;
+                    return;
+                }
                 _name = SelectedVM.Name;
                 CalculateTotalAmount();
 
@@ -332,8 +347,8 @@ namespace Module.Ordering.ViewModels.Payment
         }
 
         /// <summary>
-        /// When the service reports failure, a generic alert is shown. When an exception is caught,
-        /// IsBusy is not cleared.
+        /// When the service reports failure or the request fails, a generic alert is shown; an
+        /// authentication failure checks the session instead.
         /// </summary>
         public async Task ConfirmSchedulePickupAsync()
         {
@@ -360,11 +375,14 @@ namespace Module.Ordering.ViewModels.Payment
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
         }
 
@@ -531,8 +549,8 @@ namespace Module.Ordering.ViewModels.Payment
         }
 
         /// <summary>
-        /// Returns false only when the command is missing or the service returns an error object. A
-        /// null result counts as success. Caught exceptions also fall through to return true.
+        /// Returns true only when the service returns no error object; a missing command, an error
+        /// object or a caught exception returns false, so the PIN page stays open.
         /// </summary>
         private async Task<bool> PinActionAsync(string pin)
         {
@@ -554,6 +572,7 @@ namespace Module.Ordering.ViewModels.Payment
                     await DialogService.ShowAlertAsync(result.Message, "Error Occurred", "OK");
                     return false;
                 }
+                return true;
             }
             catch (ServiceAuthenticationException)
             {
@@ -562,9 +581,10 @@ namespace Module.Ordering.ViewModels.Payment
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
+                await DialogService.ShowAlertAsync("Something gone wrong. restart your app and try again. if error persist contact your admin.", "Error", "OK");
             }
 
-            return true;
+            return false;
         }
 
         /// <summary>
