@@ -156,7 +156,7 @@ namespace Syriria.Tests
 
             Assert.IsType<AuthView>(screen.CurrentPage);
             var settings = new SettingsService();
-            Assert.True(string.IsNullOrEmpty(settings.AuthAccessToken));
+            Assert.True(string.IsNullOrEmpty(settings.AuthAccessToken) && string.IsNullOrEmpty(settings.AuthRefreshToken));
             Assert.Null(settings.AuthData);
         }
 

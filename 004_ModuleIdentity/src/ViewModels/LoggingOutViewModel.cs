@@ -103,10 +103,11 @@ namespace Module.Identity.ViewModels
             // The two branches do the same cleanup.
             if (unescapedUrl.Equals(GlobalSetting.Instance.BaseIdentityEndpoint + "/"))
             {
-                // AuthRefreshToken and the token times are not cleared here; only the access and
-                // ID tokens, the tags and AuthData are.
+                // The token times are not cleared here; only the access, ID and refresh tokens,
+                // the tags and AuthData are.
                 SettingsService.AuthAccessToken = string.Empty;
                 SettingsService.AuthIdToken = string.Empty;
+                SettingsService.AuthRefreshToken = string.Empty;
                 // Falls back to the "default" tag only, dropping the per-user phone tag set at
                 // login.
                 SettingsService.NotificationSubscriptionTags = new System.Collections.Generic.List<string>() { "default" };
@@ -122,6 +123,7 @@ namespace Module.Identity.ViewModels
             {
                 SettingsService.AuthAccessToken = string.Empty;
                 SettingsService.AuthIdToken = string.Empty;
+                SettingsService.AuthRefreshToken = string.Empty;
                 SettingsService.NotificationSubscriptionTags = new System.Collections.Generic.List<string>() { "default" };
 
                 IsLogin = false;
