@@ -96,6 +96,24 @@ namespace Syriria.Tests
         }
 
         [Fact]
+        public void Register_with_the_network_down_says_so_and_does_not_stay_busy()
+        {
+            using var app = new AppSession();
+            var screen = app.Screen;
+            screen.TapText("Register");
+            screen.TypeInto("First name", "Budi");
+            screen.TypeInto("Phone number", "081200000088");
+            app.NetworkDown();
+            var shown = Dialogs.Shown.Count;
+
+            screen.TapText("Register");
+
+            var vm = Assert.IsType<RegisterViewModel>(screen.CurrentPage.BindingContext);
+            Assert.False(vm.IsBusy || vm.IsValid);
+            Assert.Equal(new[] { "Please check your internet connection." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
+        }
+
+        [Fact]
         public void The_SMS_with_the_code_fills_and_submits_the_code_screen_and_a_forgotten_PIN_is_replaced()
         {
             using var app = new AppSession();
@@ -139,6 +157,24 @@ namespace Syriria.Tests
             var account = app.Server.Store.Accounts.Single(a => a.Id == "u-0001");
             Assert.True(account.CheckPin("123456"));
             Assert.False(account.CheckPin("111111"));
+        }
+
+        [Fact]
+        public void Change_PIN_with_the_network_down_says_so_and_does_not_stay_busy()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            var screen = app.Screen;
+            screen.TapText("Account");
+            screen.TapText("Change PIN");
+            screen.TypeInto("Old PIN", "111111");
+            screen.TypeInto("New PIN", "123456");
+            app.NetworkDown();
+            var shown = Dialogs.Shown.Count;
+
+            screen.TapText("Change PIN");
+
+            Assert.False(Assert.IsType<ChangePinViewModel>(screen.CurrentPage.BindingContext).IsBusy);
+            Assert.Equal(new[] { "Please check your internet connection." }, Dialogs.Shown.Skip(shown).Select(d => d.Message));
         }
 
         [Fact]

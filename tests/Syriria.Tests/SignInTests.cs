@@ -1,5 +1,7 @@
 using System.Linq;
+using Android.OS;
 using Module.Core.Views;
+using Module.Identity.ViewModels;
 using Module.Identity.Views;
 using Syriria.Views;
 using Xamarin.Forms.Platform.Android;
@@ -40,6 +42,33 @@ namespace Syriria.Tests
 
             app.EnterPin("111111");
             Assert.IsType<HomeView>(screen.CurrentPage);
+        }
+
+        [Fact]
+        public void With_the_network_down_the_sign_in_callback_and_the_phone_check_say_so_and_do_not_stay_busy()
+        {
+            using var app = new AppSession();
+            var screen = app.Screen;
+            screen.TapText("Sign In");
+            screen.TypeInto("Phone number", "081100000001");
+            screen.TapText("Next");
+            app.NetworkDown();
+            app.EnterPin("111111");
+            var signingIn = Assert.IsType<LoggingInViewModel>(screen.CurrentPage.BindingContext);
+            var shown = Dialogs.Shown.Count;
+
+            // The identity server's redirect reaches the app, but the token exchange cannot.
+            Looper.MainLooper.Invoke(() => signingIn.NavigateCommand.Execute("syriria://callback?code=abc&scope=openid"));
+            screen.WaitIdle();
+            Assert.False(signingIn.IsBusy);
+
+            screen.Back();
+            screen.Back();
+            var login = Assert.IsType<LoginViewModel>(screen.CurrentPage.BindingContext);
+            screen.TapText("Next");
+            Assert.False(login.IsBusy);
+            Assert.Equal(new[] { "Please check your internet connection.", "Please check your internet connection." },
+                Dialogs.Shown.Skip(shown).Select(d => d.Message));
         }
     }
 }

@@ -180,8 +180,10 @@ namespace Module.Identity.ViewModels
             }
             catch (System.Exception ex)
             {
-                // An exception skips the reset of IsBusy, so the busy state stays set.
+                // An exception skips the reset of IsBusy above, so it is reset here.
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync("Please check your internet connection.", "Error", "OK");
             }
         }
         /// <summary>

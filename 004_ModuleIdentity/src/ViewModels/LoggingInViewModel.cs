@@ -233,13 +233,15 @@ namespace Module.Identity.ViewModels
 
                     MessagingCenter.Send(sender: this, message: "Login", ViewModel);
                 }
-                // Not reached on the early return or after an exception, so IsBusy stays true in
-                // those cases.
+                // Not reached on the early return or after an exception; the catch below resets
+                // IsBusy after an exception.
                 IsBusy = false;
             }
             catch (System.Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                await DialogService.ShowAlertAsync(message: "Please check your internet connection.", title: "Error", buttonLabel: "OK");
             }
         }
     }

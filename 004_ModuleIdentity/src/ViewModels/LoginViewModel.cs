@@ -120,13 +120,16 @@ namespace Module.Identity.ViewModels
                     isValid = result == null;
                 }
 
-                // Skipped if an exception is thrown, so IsBusy then stays true.
+                // Skipped if an exception is thrown; the catch below resets both then.
                 IsBusy = false;
                 IsValid = isValid;
             }
             catch (System.Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                IsValid = false;
+                await DialogService.ShowAlertAsync(message: "Please check your internet connection.", title: "Error", buttonLabel: "OK");
             }
 
         }

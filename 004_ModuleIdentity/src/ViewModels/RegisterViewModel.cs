@@ -169,10 +169,13 @@ namespace Module.Identity.ViewModels
             catch (System.Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                IsBusy = false;
+                IsValid = false;
+                await DialogService.ShowAlertAsync(message: "Please check your internet connection.", title: "Error", buttonLabel: "OK");
             }
 
-            // Returns the property, not the local value, so after an exception this is the value
-            // left from the previous run.
+            // Returns the property, not the local value; after an exception the catch has set it
+            // to false.
             return IsValid;
         }
         
