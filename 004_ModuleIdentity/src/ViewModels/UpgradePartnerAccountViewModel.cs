@@ -401,8 +401,10 @@ namespace Module.Identity.ViewModels
             }
             catch (Exception e)
             {
-                // Exceptions are only logged; the user sees no alert.
+                // The request did not go through, so IsValid is cleared and the user told.
                 Crashes.TrackError(e);
+                IsValid = false;
+                await DialogService.ShowAlertAsync("Please check your internet connection.", "Error", "OK");
             }
             finally
             {
@@ -498,9 +500,10 @@ namespace Module.Identity.ViewModels
                 // The bytes are copied here for the upload, so the stream factory below can
                 // dispose the MediaFile after opening a fresh stream. The name is the last
                 // '/'-separated segment of the path.
+                using var icStream = selectedFile.GetStream();
                 _icFile = new ImageBase()
                 {
-                    DataArray = selectedFile.GetStream().ToByteArray(),
+                    DataArray = icStream.ToByteArray(),
                     ImageName = selectedFile.Path.Split('/').LastOrDefault()
                 };
 
@@ -519,9 +522,10 @@ namespace Module.Identity.ViewModels
 
         async Task<MediaFile> SelectPicture()
         {
-            // The permission status is only checked, not requested; when it is not granted an
+            // The permission is requested when not yet granted; when it is still not granted an
             // alert is shown and null returned, so AddImage keeps the previous image.
-            if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Photos) != PermissionStatus.Granted)
+            if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Photos) != PermissionStatus.Granted
+                && (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Photos))[Permission.Photos] != PermissionStatus.Granted)
             {
                 await DialogService.ShowAlertAsync("Not Supported", "Your device does not currently support this functionality", "OK");
                 return null;
@@ -540,7 +544,8 @@ namespace Module.Identity.ViewModels
         async Task<MediaFile> TakePicture()
         {
             // Same rule as for photos, applied to the camera.
-            if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) != PermissionStatus.Granted)
+            if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) != PermissionStatus.Granted
+                && (await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera))[Permission.Camera] != PermissionStatus.Granted)
             {
                 await DialogService.ShowAlertAsync("Not Supported", "Your device does not currently support this functionality", "OK");
                 return null;
