@@ -38,6 +38,25 @@ namespace Syriria.Tests
             Assert.Empty(app.Screen.Errors);
         }
 
+        [Fact]
+        public void On_a_phone_that_writes_decimal_commas_both_catalogues_find_the_region_s_prices()
+        {
+            using (AppSession.Culture("id-ID"))
+            {
+                using var app = new AppSession().SignIn("081100000001", "111111");
+                app.Screen.TapText("Katalog");
+                Assert.True(app.Screen.Shows("Kardus Bekas"), app.Screen.Render());
+
+                app.Screen.Back();
+                app.Screen.TapText("Jual");
+                app.Screen.TapText("Tambah Barang");
+                app.Screen.TapText("PET");
+                Dialogs.Enqueue("Curah - Rp3500/kg");
+                app.Screen.TapText("Botol PET");
+                Assert.True(app.Screen.Shows("Botol PET Curah"), app.Screen.Render());
+            }
+        }
+
         /// <summary>Sellers who are verified partners and factories price by label; everyone else picks an item and its size,
         /// at the price of the user's role (buying or selling).</summary>
         [Theory]

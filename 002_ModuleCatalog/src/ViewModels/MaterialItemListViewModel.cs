@@ -12,6 +12,7 @@ using Module.Core.ViewModels.Base;
 using Prism.Navigation;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -143,8 +144,8 @@ namespace Module.Catalog.ViewModels
                     _userInfo = SettingsService.AuthData;
 
                     // Item1 and Item2 are passed as the first and second coordinate strings in
-                    // that order.
-                    _geocoding = await _googleMapsApiService.GetReverseGeocoding(location.Item1.ToString(), location.Item2.ToString(), SettingsService.GoogleMapsKey);
+                    // that order, written with a decimal point whatever the device's culture.
+                    _geocoding = await _googleMapsApiService.GetReverseGeocoding(location.Item1.ToString(CultureInfo.InvariantCulture), location.Item2.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
 
                     await DataInitializeAsync();
                 }

@@ -10,6 +10,7 @@ using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -176,9 +177,9 @@ namespace Module.Catalog.ViewModels {
                 double lat = gpsLoc.Item1;
                 double lng = gpsLoc.Item2;
 
-                // Coordinates are turned into text with the current culture, so on a device whose
-                // culture uses a comma as the decimal mark the request carries a comma.
-                _geocoding = await _googleMapsApiService.GetReverseGeocoding(lat.ToString(), lng.ToString(), SettingsService.GoogleMapsKey);
+                // Coordinates are turned into text with the invariant culture, so the request
+                // carries a decimal point whatever the device's culture.
+                _geocoding = await _googleMapsApiService.GetReverseGeocoding(lat.ToString(CultureInfo.InvariantCulture), lng.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
 
                 // With no auth data the catalog is never loaded and _userInfo stays null, so a
                 // later menu tap would fail on the role check.
