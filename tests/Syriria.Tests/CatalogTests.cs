@@ -1,3 +1,4 @@
+using Module.Catalog.ViewModels;
 using Module.Catalog.Views;
 using Module.Core.Services.Settings;
 using Module.Ordering.Views.Orders;
@@ -55,6 +56,34 @@ namespace Syriria.Tests
                 app.Screen.TapText("Botol PET");
                 Assert.True(app.Screen.Shows("Botol PET Curah"), app.Screen.Render());
             }
+        }
+
+        [Fact]
+        public void With_the_network_down_the_material_catalogue_does_not_stay_busy()
+        {
+            using var app = OpenCatalog("081100000001", "111111", "Jual");
+            app.NetworkDown();
+            var vm = (MaterialMenuViewModel)app.Screen.CurrentPage.BindingContext;
+
+            app.Screen.TapText("PET");
+            Assert.False(vm.IsBusy);
+            app.Screen.TapText("pull to refresh");
+            Assert.False(vm.IsBusy || vm.IsRefreshing);
+            app.Screen.Back();
+        }
+
+        [Fact]
+        public void With_the_network_down_refreshing_the_catalogue_from_Home_does_not_stay_busy()
+        {
+            using var app = new AppSession().SignIn("081100000001", "111111");
+            app.Screen.TapText("Katalog");
+            app.NetworkDown();
+
+            app.Screen.TapText("pull to refresh");
+
+            var vm = (MaterialItemListViewModel)app.Screen.CurrentPage.BindingContext;
+            Assert.False(vm.IsBusy || vm.IsRefreshing);
+            app.Screen.Back();
         }
 
         /// <summary>Sellers who are verified partners and factories price by label; everyone else picks an item and its size,

@@ -196,10 +196,12 @@ namespace Module.Catalog.ViewModels
             }
             catch (ServiceAuthenticationException)
             {
+                IsBusy = false;
                 await CheckAuthentication();
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }

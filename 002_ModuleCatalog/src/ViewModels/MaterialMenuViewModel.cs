@@ -226,12 +226,14 @@ namespace Module.Catalog.ViewModels {
                     IsCatalogDialogOpen = true;
                 }
 
-                // Only reached on success; after an exception IsBusy stays true.
+                // Only reached on success; after an exception the catch resets IsBusy.
                 IsBusy = false;
             } catch (Core.Exceptions.ServiceAuthenticationException) {
+                IsBusy = false;
                 await CheckAuthentication();
             } catch (Exception ex) {
                 // Other failures are only reported to App Center; the user gets no message.
+                IsBusy = false;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
@@ -343,8 +345,10 @@ namespace Module.Catalog.ViewModels {
                 CatalogTypeGroups = await _catalogService.GetMaterialGroup(SettingsService.AuthAccessToken);
                 IsBusy = false;
             } catch (Core.Exceptions.ServiceAuthenticationException) {
+                IsBusy = false;
                 await CheckAuthentication();
             } catch (Exception ex) {
+                IsBusy = false;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
