@@ -29,7 +29,7 @@ namespace Module.Catalog.Views.Templates
             set => SetValue(IsViewOnlyProperty, value);
         }
         public static readonly BindableProperty IsViewOnlyProperty =
-            BindableProperty.Create(nameof(Menus), typeof(string), typeof(MaterialSubTypeMenuTemplate),
+            BindableProperty.Create(nameof(IsViewOnly), typeof(string), typeof(MaterialSubTypeMenuTemplate),
                 propertyChanged: (bindable, oldVal, newVal) =>
                 {
                     var page = (MaterialSubTypeMenuTemplate)bindable;
