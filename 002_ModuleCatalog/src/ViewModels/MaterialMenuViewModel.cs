@@ -10,6 +10,7 @@ using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -176,9 +177,9 @@ namespace Module.Catalog.ViewModels {
                 double lat = gpsLoc.Item1;
                 double lng = gpsLoc.Item2;
 
-                // Coordinates are turned into text with the current culture, so on a device whose
-                // culture uses a comma as the decimal mark the request carries a comma.
-                _geocoding = await _googleMapsApiService.GetReverseGeocoding(lat.ToString(), lng.ToString(), SettingsService.GoogleMapsKey);
+                // Coordinates are turned into text with the invariant culture, so the request
+                // carries a decimal point whatever the device's culture.
+                _geocoding = await _googleMapsApiService.GetReverseGeocoding(lat.ToString(CultureInfo.InvariantCulture), lng.ToString(CultureInfo.InvariantCulture), SettingsService.GoogleMapsKey);
 
                 // With no auth data the catalog is never loaded and _userInfo stays null, so a
                 // later menu tap would fail on the role check.
@@ -225,12 +226,14 @@ namespace Module.Catalog.ViewModels {
                     IsCatalogDialogOpen = true;
                 }
 
-                // Only reached on success; after an exception IsBusy stays true.
+                // Only reached on success; after an exception the catch resets IsBusy.
                 IsBusy = false;
             } catch (Core.Exceptions.ServiceAuthenticationException) {
+                IsBusy = false;
                 await CheckAuthentication();
             } catch (Exception ex) {
                 // Other failures are only reported to App Center; the user gets no message.
+                IsBusy = false;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
@@ -342,8 +345,10 @@ namespace Module.Catalog.ViewModels {
                 CatalogTypeGroups = await _catalogService.GetMaterialGroup(SettingsService.AuthAccessToken);
                 IsBusy = false;
             } catch (Core.Exceptions.ServiceAuthenticationException) {
+                IsBusy = false;
                 await CheckAuthentication();
             } catch (Exception ex) {
+                IsBusy = false;
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
             }
         }
