@@ -18,9 +18,10 @@ public sealed class RunningServer : IAsyncDisposable
     public string BaseUrl { get; }
     public Store Store => _app.Services.GetRequiredService<Store>();
 
-    public async Task StopAsync()
+    /// <summary>Stops the server; a cancelled token cuts open connections at once instead of letting them finish.</summary>
+    public async Task StopAsync(CancellationToken cancellationToken = default)
     {
-        await _app.StopAsync();
+        await _app.StopAsync(cancellationToken);
         await _app.DisposeAsync();
     }
 

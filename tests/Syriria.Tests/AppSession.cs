@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Syriria.Droid.Activities;
 using Syriria.Launcher;
 using Syriria.Server;
@@ -59,10 +60,10 @@ namespace Syriria.Tests
             return Regex.Match(message, "\\d{4,6}").Value;
         }
 
-        /// <summary>The network goes down: the server stops, so every later request fails to connect.</summary>
+        /// <summary>The network goes down: the server stops at once, so every later request fails to connect.</summary>
         public void NetworkDown()
         {
-            Server.StopAsync().GetAwaiter().GetResult();
+            Server.StopAsync(new CancellationToken(true)).GetAwaiter().GetResult();
             _serverStopped = true;
         }
 
