@@ -1,9 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Module.Identity.Views;
 using Syriria.Droid.Activities;
 using Syriria.Launcher;
 using Syriria.Server;
@@ -39,6 +41,13 @@ namespace Syriria.Tests
             Screen.TypeInto("Phone number", phone);
             Screen.TapText("Next");
             EnterPin(pin);
+            // The token exchange and the hub connection can pause for longer than the screen's quiet period.
+            var clock = Stopwatch.StartNew();
+            while (Screen.CurrentPage is LoggingInView && clock.Elapsed < Screen.Timeout)
+            {
+                Thread.Sleep(100);
+                Screen.WaitIdle();
+            }
             return this;
         }
 
